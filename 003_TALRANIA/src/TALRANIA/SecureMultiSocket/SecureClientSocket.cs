@@ -1148,6 +1148,7 @@ namespace TALRANIA.SecureMultiSocket
             try
             {
                 AppSocket ss = new AppSocket(false);
+                ss.LastReceivedIdn = _connection_id;
 
                 // Attach socket event handlers
                 ss.OnConnected += new EventHandler<ConnectedEventArgs>(ss_OnConnected);
@@ -1180,6 +1181,7 @@ namespace TALRANIA.SecureMultiSocket
             try
             {
                 AppSocket ss = new AppSocket(true);
+                ss.LastReceivedIdn = _connection_id;
 
                 // Attach socket event handlers
                 ss.OnConnected += new EventHandler<ConnectedEventArgs>(ss_OnConnected);

@@ -546,6 +546,10 @@ namespace TALRANIA.SecureMultiSocket
             if (checkSequence[para][bit])
                 return;
             checkSequence[para][bit] = true;
+            // The counter wraps, so the flag half the range ahead is cleared for its next turn.
+            int ahead = (packet_ctr + 32768) % 65536;
+            if (ahead / 256 < checkSequence.Count)
+                checkSequence[ahead / 256][ahead % 256] = false;
 
             // Channel numbers match the senders: 1 RT, 2 Rtbo, 3 Iqp, 4 MI, 9 Admin, 10 Graph and
             // 11 Arm. Channel 0 from SendData and any unknown number go to OnReceiveData.

@@ -1,0 +1,49 @@
+using System;
+using System.Threading;
+using TALRANIA.SecureMultiSocket;
+
+namespace TALRANIA.Tests
+{
+    /// <summary>
+    /// A SecureServer on a free loopback port and a client joined to it as the terminal joins it.
+    /// </summary>
+    internal sealed class Loopback : IDisposable
+    {
+        private static int _nextPort = 47100 + (Environment.TickCount & 0x3FF) * 8;
+
+        public readonly int Port;
+        public readonly SecureServer Server;
+        public readonly SecureClientSocket Client;
+        public SecureServerSocket Session;
+
+        public Loopback(long clientId = 4242)
+        {
+            Port = Interlocked.Add(ref _nextPort, 8);
+            Server = new SecureServer(1, Port);
+            Server.OnNewClient += (s, e) => Session = (SecureServerSocket)e.Client;
+            Server.StartListen();
+
+            Client = new SecureClientSocket(clientId, false, false);
+            Client.AddSocket();
+            Client.Connect("127.0.0.1", Port);
+        }
+
+        public static bool WaitFor(Func<bool> condition, int milliseconds = 10000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        public void Dispose()
+        {
+            Client.Dispose();
+            Server.Dispose();
+        }
+    }
+}
