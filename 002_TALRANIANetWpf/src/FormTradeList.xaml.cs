@@ -1,4 +1,3 @@
-using TALRANIA.Net.Data.S21DSetTableAdapters;
 using System;
 using System.Collections.Generic;
 using System.Windows;

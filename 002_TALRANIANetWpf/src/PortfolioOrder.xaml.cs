@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using TALRANIA.Net.Data;
-using TALRANIA.Net.Data.S21DSetTableAdapters;
 
 namespace TALRANIA.Net.Wpf
 {

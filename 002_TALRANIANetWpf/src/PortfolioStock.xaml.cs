@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using TALRANIA.Net.Data;
-using TALRANIA.Net.Data.S21DSetTableAdapters;
 
 namespace TALRANIA.Net.Wpf
 {

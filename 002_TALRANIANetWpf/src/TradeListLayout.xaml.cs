@@ -1,6 +1,5 @@
 using System;
 using TALRANIA.Net.Data;
-using TALRANIA.Net.Data.S21DSetTableAdapters;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
