@@ -16,9 +16,15 @@ namespace TALRANIA.Tests
         public readonly SecureClientSocket Client;
         public SecureServerSocket Session;
 
-        public Loopback(long clientId = 4242)
+        /// <summary>
+        /// Each client gets its own id unless one is given: the server's session workers are
+        /// shared by the whole process and found by the id.
+        /// </summary>
+        public Loopback(long clientId = 0)
         {
             Port = Interlocked.Add(ref _nextPort, 8);
+            if (clientId == 0)
+                clientId = Port;
             Server = new SecureServer(1, Port);
             Server.OnNewClient += (s, e) => Session = (SecureServerSocket)e.Client;
             Server.StartListen();

@@ -25,7 +25,7 @@ namespace TALRANIA.Tests
             ConcurrentQueue<string> atClient = new ConcurrentQueue<string>();
             bool connected = false;
 
-            using (Loopback link = new Loopback())
+            using (Loopback link = new Loopback(4242))
             {
                 link.Client.OnConnected += (s, e) => connected = true;
                 link.Client.OnReceiveDataRT += (s, e) => atClient.Enqueue("RT " + Text(e));
