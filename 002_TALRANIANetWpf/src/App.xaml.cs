@@ -49,6 +49,8 @@ namespace TALRANIA.Net.Wpf
         public static bool isChangePass = false;
         public static string NewPass = "";
         public static int TrxID = 0;
+        public static int OrderTrack = 0;
+        public static string[] ListSectorName;
 
         #region MarketIndex
         /// <summary>
@@ -296,6 +298,19 @@ namespace TALRANIA.Net.Wpf
 
         }
 
+        /// <summary>
+        /// The text of a small local file; "" where there is none.
+        /// </summary>
+        public static string LoadData(string file)
+        {
+            return File.Exists(file) ? File.ReadAllText(file) : "";
+        }
+
+        public static void SaveData(string file, string text)
+        {
+            File.WriteAllText(file, text);
+        }
+
         private static void LocalIndexsLoader()
         {
             string[] sectorName = {"Main Board Index", "Development Board Index", "Accelerate Board Index",
@@ -308,6 +323,7 @@ namespace TALRANIA.Net.Wpf
             "Infrastructure, Utilities and Transportation", "Finance", "Trade, Services and Investment", "Manufacture",
             "IDX ESG Leaders", "IDX Quality 30",
             "Energy", "Basic Materials", "Industrials", "Consumer NonCyclicals", "Consumer Cyclicals", "Healthcare", "Financials", "Properties & Real Estate", "Technology", "Infrastructures", "Transportation & Logistic", "Listed Investment Product" };
+            ListSectorName = sectorName;
             
             // ListSector and sectorName are parallel by index. A code added without a matching
             // name throws IndexOutOfRangeException here.
@@ -372,8 +388,8 @@ namespace TALRANIA.Net.Wpf
 
         #region MainConnection
         public static int idxServer = 0;
-        static String[] servers = new string[] { "203.0.113.10", "203.0.113.11" };
-        static int[] ports = new int[] { 7788,7788};
+        static String[] servers = new string[] { TALRANIA.Net.Wpf.Properties.Settings.Default.Server1, TALRANIA.Net.Wpf.Properties.Settings.Default.Server2 };
+        static int[] ports = new int[] { TALRANIA.Net.Wpf.Properties.Settings.Default.Port1, TALRANIA.Net.Wpf.Properties.Settings.Default.Port2 };
 
         static DateTime lastConnectTime = DateTime.Now;
         static TimeSpan RetryPeriod = new TimeSpan(0, 0, 5);
@@ -606,7 +622,7 @@ namespace TALRANIA.Net.Wpf
             IqpInfoComm.DeinterestingOnQuote(StockCodeA);
         }
 
-        public static void RequestIndexQuote(String NewIndex, String LastIndex)
+        public static void RequestIndexQuote(String NewIndex, String LastIndex = "")
         {
             if (IqpInfoComm == null)
             {

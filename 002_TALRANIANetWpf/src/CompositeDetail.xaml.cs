@@ -22,7 +22,7 @@ namespace TALRANIA.Net.Wpf
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             // In design mode nothing is subscribed or requested.
-            if (Windows.ApplicationModel.DesignMode.DesignModeEnabled)
+            if (System.ComponentModel.DesignerProperties.GetIsInDesignMode(this))
                 return;
             App.DSetTALRANIA.OnQuoteDataChanged += DSetTALRANIA_OnQuoteDataChanged;
 

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Threading;
-using TALRANIA.Net.I;
 
 namespace TALRANIA.Net.Wpf
 {

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Threading;
-using TALRANIA.Net.I;
 
 namespace TALRANIA.Net.Wpf
 {
@@ -39,8 +38,8 @@ namespace TALRANIA.Net.Wpf
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // The list must be built before it is bound as ItemsSource.
-            Remarks2.ListSubIndustry_Init();
-            cboSector.ItemsSource = Remarks2.ListSubIndustry;
+            TALRANIA.Net.Remarks2.ListSubIndustry_Init();
+            cboSector.ItemsSource = TALRANIA.Net.Remarks2.ListSubIndustry;
             cboSector.DisplayMemberPath = "Value";
             cboSector.SelectedValuePath = "Id";
             // Setting SelectedIndex raises SelectionChanged and loads the first sub-industry.

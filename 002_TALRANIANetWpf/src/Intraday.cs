@@ -9,6 +9,7 @@ namespace TALRANIA.Net.Wpf
     internal class Intraday
     {
         public static string Server = "https://trade.example/Intraday/";
+        public static string Url = "https://trade.example";
 
         /// <summary>
         /// Runs one HTTP call on a BackgroundWorker and hands the result to a callback. The

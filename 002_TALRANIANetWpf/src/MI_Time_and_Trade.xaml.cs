@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using static Intraday;
+using static TALRANIA.Net.Wpf.Intraday;
 using TALRANIA.Net;
 
 namespace TALRANIA.Net.Wpf

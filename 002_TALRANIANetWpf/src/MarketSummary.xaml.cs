@@ -1,7 +1,6 @@
 #pragma warning disable 1591
 
 namespace TALRANIA.Net.Wpf {
-    using TALRANIA.Net.Properties;
     using System.CodeDom.Compiler;
     using System.Runtime.CompilerServices;
     using System.Windows;

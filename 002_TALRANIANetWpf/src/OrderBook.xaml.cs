@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Collections.ObjectModel;
-using TALRANIA.Net.Wpf.KhususBank;
 using TALRANIA.Net.Data;
 using System.Windows.Shapes;
 using System.Windows.Media;
@@ -94,8 +93,8 @@ namespace TALRANIA.Net.Wpf
                 // not reset them either.
                 if (row.Remark.Length > 0)
                 {
-                    txtNotasi.Text = Remarks2.GetNotasiKhusus(row.Remark);
-                    txtNotasi.ToolTip = Remarks2.GetNotasiKhususRemark(txtNotasi.Text);
+                    txtNotasi.Text = TALRANIA.Net.Remarks2.GetNotasiKhusus(row.Remark);
+                    txtNotasi.ToolTip = TALRANIA.Net.Remarks2.GetNotasiKhususRemark(txtNotasi.Text);
                 }
             }
           

@@ -5,7 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using TALRANIA.Net.Data;
 using TALRANIA.Net;
-using OrderBook = TALRANIA.Net.Wpf.MarketData.OrderBook;
+using OrderBook = TALRANIA.Net.Wpf.OrderBook;
 
 namespace TALRANIA.Net.Wpf
 {

@@ -1,5 +1,4 @@
 using TALRANIA.Net.Data;
-using S21DefaultTheme.Style;
 using System;
 using System.Windows;
 using System.Windows.Controls;

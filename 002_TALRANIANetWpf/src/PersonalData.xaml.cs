@@ -1,4 +1,4 @@
-using Intraday;
+using static TALRANIA.Net.Wpf.Intraday;
 using System.Windows;
 using System.Windows.Input;
 using TALRANIA.Net.Data;

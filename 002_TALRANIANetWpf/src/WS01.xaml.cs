@@ -2,7 +2,6 @@ namespace TALRANIA.Net.Wpf
 {
 	using System.Windows;
 	using System.Windows.Controls;
-	using TALRANIA.ProtocolFraming.Subscribe;
     
 	/// <summary>
 	/// Interaction logic for WS01.xaml

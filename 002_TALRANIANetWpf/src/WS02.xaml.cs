@@ -3,7 +3,6 @@ namespace TALRANIA.Net.Wpf
 	using System;
 	using System.Windows;
 	using System.Windows.Controls;
-	using TALRANIA.ProtocolFraming.Subscribe;
     
 	/// <summary>
 	/// Interaction logic for WS02.xaml

@@ -6,7 +6,6 @@ namespace TALRANIA.Net.Wpf
 	using System.Windows;
 	using System.Windows.Controls;
 	
-	using Microsoft.Toolkit.Win32.UI.Controls.Interop.WinRT;
 	using TALRANIA.Net.Data;
     using System.Security.Cryptography;
 

@@ -156,9 +156,9 @@ namespace TALRANIA.Net.Wpf
                         // none, so both sources reach the Remarks2 parsers in the same shape.
                         if (dtStock != null) rem = ":" + dtStock.Remarks2;
                     }
-                    str = Remarks2.GetIndex(rem);
-                    if (Remarks2.GetMarginFlag(rem) == "1") str += "|Margin";
-                    if (Remarks2.GetPreOpFlag(rem) == "1") str += "|Pre Open";
+                    str = TALRANIA.Net.Remarks2.GetIndex(rem);
+                    if (TALRANIA.Net.Remarks2.GetMarginFlag(rem) == "1") str += "|Margin";
+                    if (TALRANIA.Net.Remarks2.GetPreOpFlag(rem) == "1") str += "|Pre Open";
                     string[] strs = str.Split('|');
                     stPanel.Children.Clear();
 
@@ -166,10 +166,10 @@ namespace TALRANIA.Net.Wpf
                     {
                         if (sts.Length > 0) AddStackPanelTextBlock(" " + sts + " ");
                     }
-                    string notKhus = Remarks2.GetNotasiKhusus(rem);
+                    string notKhus = TALRANIA.Net.Remarks2.GetNotasiKhusus(rem);
                     if (notKhus.Length > 0)
                     {
-                        str = Remarks2.GetNotasiKhususRemark(notKhus);
+                        str = TALRANIA.Net.Remarks2.GetNotasiKhususRemark(notKhus);
                         strs = str.Split('|');
                         foreach (string sts in strs)
                         {
