@@ -22,7 +22,7 @@ namespace TALRANIA.Tests
         /// </summary>
         public Loopback(long clientId = 0)
         {
-            Port = Interlocked.Add(ref _nextPort, 8);
+            Port = NewPort();
             if (clientId == 0)
                 clientId = Port;
             Server = new SecureServer(1, Port);
@@ -32,6 +32,14 @@ namespace TALRANIA.Tests
             Client = new SecureClientSocket(clientId, false, false);
             Client.AddSocket();
             Client.Connect("127.0.0.1", Port);
+        }
+
+        /// <summary>
+        /// A port of its own for each server, with room for the listeners that follow it.
+        /// </summary>
+        public static int NewPort()
+        {
+            return Interlocked.Add(ref _nextPort, 8);
         }
 
         public static bool WaitFor(Func<bool> condition, int milliseconds = 10000)

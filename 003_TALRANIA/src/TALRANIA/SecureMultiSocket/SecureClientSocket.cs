@@ -112,10 +112,77 @@ namespace TALRANIA.SecureMultiSocket
         //---------------------------------------------------------------------
         private void execute_thread_secured()
         {
+            bool isLooping = true;
+            int sendCounter = 0;
+
+            while (isLooping)
+            {
+                switch (_ThreadState)
+                {
+                    case eThreadState.ThreadStopped:
+                        // abort thread
+                        isLooping = false;
+                        break;
+                    case eThreadState.ThreadSuspended:
+                        break;
+                    case eThreadState.ThreadRunning:
+                        // do thread work
+                        try
+                        {
+                            ProcessSecured();
+
+                            sendCounter++;
+
+                            if (sendCounter > 500)
+                            {
+                                sendCounter = 0;
+                                ProcessPairedSecured();
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+#if TRACE
+                            Trace.WriteLine(ex.Message,"SecureClientSocket");
+#endif
+                        }
+                        break;
+                }
+
+                Thread.Sleep(1);
+            }
         }
         //---------------------------------------------------------------------
         private void execute_thread_udp()
         {
+            bool isLooping = true;
+
+            while (isLooping)
+            {
+                switch (_ThreadState)
+                {
+                    case eThreadState.ThreadStopped:
+                        // abort thread
+                        isLooping = false;
+                        break;
+                    case eThreadState.ThreadSuspended:
+                        break;
+                    case eThreadState.ThreadRunning:
+                        // do thread work
+                        try
+                        {
+                            ProcessUdp();
+                        }
+                        catch (Exception ex)
+                        {
+#if TRACE
+                            Trace.WriteLine(ex.Message,"SecureClientSocket");
+#endif
+                        }
+                        break;
+                }
+
+                Thread.Sleep(1);
+            }
         }
         //---------------------------------------------------------------------
         private void create_thread()

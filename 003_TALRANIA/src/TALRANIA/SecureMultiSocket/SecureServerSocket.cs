@@ -105,7 +105,10 @@ namespace TALRANIA.SecureMultiSocket
                                 try
                                 {
                                     if (ChannelHandled != null)
+                                    {
                                         ChannelHandled.ProcessRtMi();
+                                        ChannelHandled.ProcessSecured();
+                                    }
                                 }
                                 catch (Exception e)
                                 {
@@ -127,6 +130,46 @@ namespace TALRANIA.SecureMultiSocket
 
             private void execute_thread_udp()
             {
+                try
+                {
+                    bool _continue = true;
+
+                    while (_continue)
+                    {
+                        switch (_ThreadState)
+                        {
+                            // Stop execution thread
+                            case eThreadState.ThreadStopped:
+                                _continue = false;
+                                break;
+
+                            case eThreadState.ThreadSuspended:
+                                break;
+
+                            // Execute thread
+                            case eThreadState.ThreadRunning:
+
+                                try
+                                {
+                                    if (ChannelHandled != null)
+                                        ChannelHandled.ProcessUdp();
+                                }
+                                catch (Exception e)
+                                {
+                                    System.Diagnostics.Trace.WriteLine(e.Message, "SecureServerSocket");
+                                }
+                                break;
+                        }
+                        Thread.Sleep(1);
+                    }
+                }
+                catch (Exception e)
+                {
+                    System.Console.ForegroundColor = ConsoleColor.Red;
+                    System.Console.WriteLine("ERROR at SecureServerSocketThread execute_thread_udp : " + e.Message);
+                    System.Console.ResetColor();
+                    File.AppendAllText("SecureMultiSocket.err", "ERROR at SecureServerSocketThread execute_thread_udp : " + e.Message + "\r\n");
+                }
             }
 
             public void Create()
@@ -146,6 +189,8 @@ namespace TALRANIA.SecureMultiSocket
                 }
                 if (_ExecutionThreadUdp == null)
                 {
+                    _ExecutionThreadUdp = new Thread(new ThreadStart(execute_thread_udp));
+                    _ExecutionThreadUdp.Name = "SecureServerSocket.ExecutionThreadUdp";
                 }
             }
 
@@ -204,6 +249,7 @@ namespace TALRANIA.SecureMultiSocket
 
                         _ExecutionThread.Start();
                         _ExecutionThreadSecured.Start();
+                        _ExecutionThreadUdp.Start();
                     }
                     catch (System.Threading.ThreadStateException)
                     {
@@ -354,7 +400,7 @@ namespace TALRANIA.SecureMultiSocket
 
         short _packet_ctr = 0;
 
-        UdpServer _udp = null;
+        UdpServer _udp = new UdpServer();
         bool useUdp = false;
         int usedUdpPort;
 

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using TALRANIA.SecureMultiSocket;
+using Xunit;
+
+namespace TALRANIA.Tests
+{
+    public class SecuredAndUdpTests
+    {
+        private static void OpenSsl(string arguments)
+        {
+            Process run = Process.Start(new ProcessStartInfo("openssl", arguments) { UseShellExecute = false, RedirectStandardError = true });
+            run.StandardError.ReadToEnd();
+            run.WaitForExit();
+            Assert.Equal(0, run.ExitCode);
+        }
+
+        /// <summary>
+        /// The server's certificate and the client's, where the library looks for them: the
+        /// working folder.
+        /// </summary>
+        private static void MakeCertificates()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "tls-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string key = Path.Combine(folder, "key.pem");
+            string cert = Path.Combine(folder, "cert.pem");
+            OpenSsl("req -x509 -newkey rsa:2048 -nodes -keyout " + key + " -out " + cert + " -days 2 -subj /CN=localhost");
+            OpenSsl("pkcs12 -export -in " + cert + " -inkey " + key + " -out online.pfx -passout pass:CERTIFICATE_PASSWORD" +
+                " -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1");
+            OpenSsl("x509 -in " + cert + " -outform der -out client.cer");
+        }
+
+        [Fact]
+        public void SecuredLinkCarriesRTDataBothWays()
+        {
+            MakeCertificates();
+            ConcurrentQueue<string> atClient = new ConcurrentQueue<string>();
+            SecureServer server = new SecureServer(1, 80);
+            server.OnNewClient += (s, e) =>
+            {
+                SecureServerSocket session = (SecureServerSocket)e.Client;
+                session.OnReceiveDataRT += (sender, data) =>
+                    session.SendDataRT(Encoding.UTF8.GetBytes("echo " + Encoding.UTF8.GetString(data.ReceivedData.ToArray())));
+            };
+            server.StartListen();
+
+            SecureClientSocket client = new SecureClientSocket(8080, true, false);
+            bool connected = false;
+            client.OnConnected += (s, e) => connected = true;
+            client.OnReceiveDataRT += (s, e) => atClient.Enqueue(Encoding.UTF8.GetString(e.ReceivedData.ToArray()));
+            client.AddSecuredSocket();
+            client.Connect("127.0.0.1", 80);
+            try
+            {
+                Assert.True(Loopback.WaitFor(() => connected, 20000), "no secured link");
+                client.SendDataRT(Encoding.UTF8.GetBytes("order"));
+                Assert.True(Loopback.WaitFor(() => atClient.Count == 1));
+                Assert.Equal("echo order", atClient.Single());
+            }
+            finally
+            {
+                client.Dispose();
+                server.Dispose();
+            }
+        }
+
+        [Fact]
+        public void IqpDataReachesTheClientOverUdp()
+        {
+            ConcurrentQueue<string> atClient = new ConcurrentQueue<string>();
+            SecureServerSocket session = null;
+            int port = Loopback.NewPort();
+            SecureServer server = new SecureServer(1, port);
+            server.OnNewClient += (s, e) => session = (SecureServerSocket)e.Client;
+            server.StartListen();
+
+            SecureClientSocket client = new SecureClientSocket(port, false, true);
+            client.OnReceiveDataIqp += (s, e) => atClient.Enqueue(Encoding.UTF8.GetString(e.ReceivedData.ToArray()));
+            client.AddSocket();
+            client.Connect("127.0.0.1", port);
+            FieldInfo udpConnected = typeof(SecureClientSocket).GetField("udpConnected", BindingFlags.NonPublic | BindingFlags.Instance);
+            try
+            {
+                Assert.True(Loopback.WaitFor(() => client.Connected && session != null));
+                session.SendDataListenerUdpPort(null);
+
+                Assert.True(Loopback.WaitFor(() => (bool)udpConnected.GetValue(client), 15000), "the client found no UDP server");
+                Assert.True(Loopback.WaitFor(() =>
+                {
+                    session.SendDataUdp(Encoding.UTF8.GetBytes("quote"));
+                    System.Threading.Thread.Sleep(100);
+                    return atClient.Count > 0;
+                }));
+                Assert.Equal("quote", atClient.First());
+            }
+            finally
+            {
+                client.Dispose();
+                server.Dispose();
+            }
+        }
+    }
+}
