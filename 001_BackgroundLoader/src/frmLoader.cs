@@ -43,6 +43,11 @@ namespace BackgroundLoader
             {
                 Update(ConfigurationManager.AppSettings["UpdateSource"]);
             }
+            catch (WebException ex)
+            {
+                ShowStatus("The update source cannot be reached (" + ex.Message + "). Starting with the files at hand.", 0, 0);
+                Thread.Sleep(2000);
+            }
             catch (Exception ex)
             {
                 ShowStatus("Update failed: " + ex.Message + ". Starting with the files at hand.", 0, 0);
