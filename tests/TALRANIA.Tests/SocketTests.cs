@@ -55,6 +55,32 @@ namespace TALRANIA.Tests
         }
 
         [Fact]
+        public void DataSentBeforeTheLinkIsUpArrivesAfterTheIdentification()
+        {
+            ConcurrentQueue<string> atServer = new ConcurrentQueue<string>();
+            int port = Loopback.NewPort();
+            SecureServer server = new SecureServer(1, port);
+            server.OnNewClient += (s, e) => ((SecureServerSocket)e.Client).OnReceiveDataRT += (sender, data) => atServer.Enqueue(Text(data));
+            SecureClientSocket client = new SecureClientSocket(port, false, false);
+            client.AddSocket();
+            try
+            {
+                client.SendDataRT(Text("early"));
+                client.Connect("127.0.0.1", port);
+                System.Threading.Thread.Sleep(300);
+                server.StartListen();
+
+                Assert.True(Loopback.WaitFor(() => atServer.Count == 1));
+                Assert.Equal("early", atServer.Single());
+            }
+            finally
+            {
+                client.Dispose();
+                server.Dispose();
+            }
+        }
+
+        [Fact]
         public void MessagesLargerThanWhatIsLeftOfABatchAllArrive()
         {
             ConcurrentQueue<int> sizes = new ConcurrentQueue<int>();

@@ -245,9 +245,19 @@ namespace TALRANIA.SecureMultiSocket
             _rxLength = 0;
 
             base.ConnectSocket();
+            if (!Connected)
+                return;
 
-            if (Connected)
+            // The server reads nothing before the identification, so it goes ahead of what was
+            // queued while the link was down.
+            lock (_TransmitedData)
+            {
+                SocketData[] queued = _TransmitedData.ToArray();
+                _TransmitedData.Clear();
                 SendIdn(_lastReceivedIdn, null);
+                foreach (SocketData item in queued)
+                    _TransmitedData.Add(item.GetDataBytes(), item.Sequence);
+            }
         }
 
         public override bool AuthenticateAsServer()
