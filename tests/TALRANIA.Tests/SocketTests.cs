@@ -70,7 +70,8 @@ namespace TALRANIA.Tests
                 System.Threading.Thread.Sleep(300);
                 server.StartListen();
 
-                Assert.True(Loopback.WaitFor(() => atServer.Count == 1));
+                // The client tries again after its reconnect countdown of some seconds.
+                Assert.True(Loopback.WaitFor(() => atServer.Count == 1, 60000));
                 Assert.Equal("early", atServer.Single());
             }
             finally
