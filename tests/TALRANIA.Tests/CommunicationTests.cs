@@ -113,7 +113,8 @@ namespace TALRANIA.Tests
                 Assert.True(Loopback.WaitFor(() => !link.Client.Connected));
                 link.Client.Connect("127.0.0.1", link.Port);
 
-                Assert.True(Loopback.WaitFor(() => _iqpAtServer.Count == 3));
+                // A link that lands in the closing old session is dropped and connects again.
+                Assert.True(Loopback.WaitFor(() => _iqpAtServer.Count >= 3, 30000));
                 Assert.Equal("BBCA", Assert.IsType<SubscribtionFrameData>(_iqpAtServer.ElementAt(0)).StockCodes);
                 Assert.Equal("BBCA", Assert.IsType<RequestBestQuoteOrderBookFrameData>(_iqpAtServer.ElementAt(1)).StockCode);
                 Assert.Equal("1", Assert.IsType<LiveTradeSubscribeFrameData>(_iqpAtServer.ElementAt(2)).Subscribe);
