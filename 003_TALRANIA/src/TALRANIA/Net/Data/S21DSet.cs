@@ -280,14 +280,7 @@ namespace TALRANIA.Net.Data
                 local = row != null;
             }
 
-            if (row == null)
-            {
-                row = (OrderRow)Order.NewRow();
-                Apply(row, order);
-                Order.Rows.Add(row);
-            }
-            else
-                Apply(row, order);
+            ApplyOrAdd(Order, row, order);
             return local;
         }
 
@@ -307,9 +300,7 @@ namespace TALRANIA.Net.Data
                 bool added = false;
                 foreach (MIRTTradeData trade in packet.OfType<MIRTTradeData>())
                 {
-                    RT_TradeRow row = (RT_TradeRow)RT_Trade.NewRow();
-                    Apply(row, trade);
-                    RT_Trade.Rows.Add(row);
+                    ApplyOrAdd(RT_Trade, null, trade);
                     added = true;
                 }
 
@@ -546,15 +537,22 @@ namespace TALRANIA.Net.Data
         private static void Upsert(DataTable table, FieldRecord record, params string[] match)
         {
             string filter = string.Join(" AND ", match.Select(column => column + " = " + Quoted(Field(record, column))));
-            DataRow row = table.Select(filter).FirstOrDefault();
-            if (row == null)
+            ApplyOrAdd(table, table.Select(filter).FirstOrDefault(), record);
+        }
+
+        /// <summary>
+        /// Applies the record to the row, or to a new row of the table when there is none.
+        /// </summary>
+        private static void ApplyOrAdd(DataTable table, DataRow row, FieldRecord record)
+        {
+            if (row != null)
             {
-                row = table.NewRow();
                 Apply(row, record);
-                table.Rows.Add(row);
+                return;
             }
-            else
-                Apply(row, record);
+            row = table.NewRow();
+            Apply(row, record);
+            table.Rows.Add(row);
         }
 
         private static void Delete(DataTable table, string column, string value)
