@@ -3,8 +3,11 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using TALRANIA.SecureMultiSocket;
 using Xunit;
 
@@ -67,6 +70,94 @@ namespace TALRANIA.Tests
             {
                 client.Dispose();
                 server.Dispose();
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RawLinkBetweenTwoRunnersCarriesItemsUnchanged(bool useSsl)
+        {
+            if (useSsl)
+                MakeCertificates();
+            int port = Loopback.NewPort();
+            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            SecureSocketRunner serverRunner = new SecureSocketRunner();
+            SecureSocketRunner clientRunner = new SecureSocketRunner();
+            MemoryStream atServer = new MemoryStream();
+            ISocket client = SecureSocketRunner.CreateSocket(useSsl);
+            clientRunner.AddSocket(client);
+            client.SendData(Encoding.UTF8.GetBytes("first;"));
+            client.SendData(Encoding.UTF8.GetBytes("second"));
+            client.Connect("127.0.0.1", port);
+            try
+            {
+                ISocket server = SecureSocketRunner.CreateSocket(listener.AcceptTcpClient(), useSsl);
+                Assert.True(server.AuthenticateAsServer());
+                server.OnReceiveData += (s, e) => { lock (atServer) atServer.Write(e.ReceivedData.ToArray(), 0, e.ReceivedData.Count); };
+                serverRunner.AddSocket(server);
+
+                Assert.True(Loopback.WaitFor(() => { lock (atServer) return atServer.Length >= 12; }));
+                Thread.Sleep(200);
+                Assert.Equal("first;second", Encoding.UTF8.GetString(atServer.ToArray()));
+            }
+            finally
+            {
+                clientRunner.Dispose();
+                serverRunner.Dispose();
+                client.Dispose();
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void SecuredClientWhosePeerSpeaksNoTlsSendsNothingInPlainText()
+        {
+            MemoryStream atPeer = new MemoryStream();
+            TcpListener peer = new TcpListener(IPAddress.Loopback, 80);
+            peer.Start();
+            Thread reader = new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        TcpClient link = peer.AcceptTcpClient();
+                        new Thread(() =>
+                        {
+                            byte[] buffer = new byte[4096];
+                            int read;
+                            try
+                            {
+                                while ((read = link.GetStream().Read(buffer, 0, buffer.Length)) > 0)
+                                    lock (atPeer) atPeer.Write(buffer, 0, read);
+                            }
+                            catch (IOException) { }
+                        }) { IsBackground = true }.Start();
+                    }
+                }
+                catch (SocketException) { }
+            }) { IsBackground = true };
+            reader.Start();
+
+            SecureClientSocket client = new SecureClientSocket(8081, true, false);
+            bool connected = false;
+            client.OnConnected += (s, e) => connected = true;
+            client.AddSecuredSocket();
+            client.SendDataRT(Encoding.UTF8.GetBytes("order"));
+            client.Connect("127.0.0.1", 80);
+            try
+            {
+                Thread.Sleep(5000);
+                Assert.False(connected);
+                lock (atPeer)
+                    Assert.DoesNotContain("order", Encoding.UTF8.GetString(atPeer.ToArray()));
+            }
+            finally
+            {
+                client.Dispose();
+                peer.Stop();
             }
         }
 

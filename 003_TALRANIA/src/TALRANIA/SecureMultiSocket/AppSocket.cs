@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
-using System.IO;
 using System.Net.Sockets;
-using System.Text;
 using TALRANIA.SocketScreen;
 
 namespace TALRANIA.SecureMultiSocket
@@ -29,7 +27,6 @@ namespace TALRANIA.SecureMultiSocket
         const int FramePrefixLength = 5;
         const int DataHeaderLength = 4;
         const int IdnChallengeOffset = 8 + 128 + 16;
-        const int PrefixReadTimeout = 5000;
 
         private static bool _traceDataFinal = false;
 
@@ -258,54 +255,6 @@ namespace TALRANIA.SecureMultiSocket
                 foreach (SocketData item in queued)
                     _TransmitedData.Add(item.GetDataBytes(), item.Sequence);
             }
-        }
-
-        public override bool AuthenticateAsServer()
-        {
-            byte[] prefix = new byte[4];
-            try
-            {
-                NetworkStream stream = TheSocket.GetStream();
-                stream.ReadTimeout = PrefixReadTimeout;
-
-                if (!ReadExactly(stream, prefix, 0, 3))
-                    return false;
-
-                string mode = Encoding.ASCII.GetString(prefix, 0, 3);
-                if (mode == "SSL")
-                    UseSsl = true;
-                else if (mode == "NOR" && ReadExactly(stream, prefix, 3, 1) && prefix[3] == (byte)'M')
-                    UseSsl = false;
-                else
-                    return false;
-            }
-            catch (IOException)
-            {
-                return false;
-            }
-            catch (ObjectDisposedException)
-            {
-                return false;
-            }
-            catch (InvalidOperationException)
-            {
-                return false;
-            }
-
-            return base.AuthenticateAsServer();
-        }
-
-        private static bool ReadExactly(Stream stream, byte[] buffer, int offset, int count)
-        {
-            while (count > 0)
-            {
-                int read = stream.Read(buffer, offset, count);
-                if (read <= 0)
-                    return false;
-                offset += read;
-                count -= read;
-            }
-            return true;
         }
         #endregion
     }
