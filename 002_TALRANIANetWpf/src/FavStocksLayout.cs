@@ -202,8 +202,8 @@ namespace TALRANIA.Net.Wpf
         }
 
         /// <summary>
-        /// Unlike RequestData, this requests no quote. The placeholder row is dropped by the next
-        /// DisplayData unless a quote row exists.
+        /// Unlike RequestData, this requests no quote; it takes the interest that StopInteresting
+        /// releases. The placeholder row is dropped by the next DisplayData unless a quote row exists.
         /// </summary>
         public void AddStock(string StockID)
         {
@@ -211,6 +211,7 @@ namespace TALRANIA.Net.Wpf
                 return;
 
             ListStock.Add(StockID);
+            App.IqpInfoComm.InterestingOnQuote(StockID);
 
             LocalData d = new LocalData();
             d.Code = StockID;

@@ -664,8 +664,8 @@ namespace TALRANIA.Net.Wpf
 
             // This runs only when the order was not split by time, which is the only case where
             // curqty still holds the whole quantity. It breaks the order into parts of at most
-            // App.MaxLotPerOrder lots, with the last part taking the rest.
-            if (SplitTime == 1 && curqty > App.MaxLotPerOrder)
+            // App.MaxLotPerOrder lots, with the last part taking the rest; a smaller order is one part.
+            if (SplitTime == 1 && curqty > 0)
             {
                 // The division is rounded up to get the number of parts. With 2500 lots and a
                 // maximum of 1000, 2.5 becomes 3 parts: 1000, 1000 and 500.

@@ -139,10 +139,12 @@ namespace TALRANIA.Net.Wpf
             if (cboOrder.SelectedIndex < 0)
                 return;
 
-            if (string.IsNullOrEmpty(cboOrder.Text))
+            // Text still holds the previous pick while the selection changes.
+            string marketOrderID = ((DataRow)cboOrder.SelectedItem)["MarketOrderID"].ToString();
+            if (string.IsNullOrEmpty(marketOrderID))
                 return;
 
-            GetData(cboOrder.Text,"", "", "");
+            GetData(marketOrderID,"", "", "");
         }
 
         /// <summary>

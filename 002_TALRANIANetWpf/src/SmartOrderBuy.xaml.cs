@@ -220,9 +220,10 @@ namespace TALRANIA.Net.Wpf
             }
             else
             {                
-                // Without Smart Buy, the buy goes out as a plain order right away. The stop-loss
-                // and take-profit blocks below still key on newOrderID.
+                // Without Smart Buy, the buy goes out as a plain order right away, under
+                // App.ClientOrderId, which the stop-loss and take-profit blocks below key on.
                 App.SendOrder(cboClient.Text, "B", cboStock.Text, txtPrice.Text, txtLot.Text, txtLimit.Text, "0", "0", "0");                
+                newOrderID = App.ClientOrderId.ToString();
             }
 
             

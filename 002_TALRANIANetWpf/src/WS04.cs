@@ -66,20 +66,19 @@ namespace TALRANIA.Net.Wpf
         }
         public void SaveStocks()
         {
-            // Boards with a name of three characters or fewer are skipped without a placeholder,
-            // so each later name moves up one position.
+            // A board with a name of three characters or fewer keeps its place as an empty part.
             string Stocks = "";
-            if (OB01.GetLastStock().Length > 3) Stocks = OB01.GetLastStock() + "|";
-            if (OB02.GetLastStock().Length > 3) Stocks = Stocks + OB02.GetLastStock() + "|";
-            if (OB03.GetLastStock().Length > 3) Stocks = Stocks + OB03.GetLastStock() + "|";
-            if (OB04.GetLastStock().Length > 3) Stocks = Stocks + OB04.GetLastStock() + "|";
-            if (OB05.GetLastStock().Length > 3) Stocks = Stocks + OB05.GetLastStock() + "|";
-            if (OB06.GetLastStock().Length > 3) Stocks = Stocks + OB06.GetLastStock() + "|";
-            if (OB07.GetLastStock().Length > 3) Stocks = Stocks + OB07.GetLastStock() + "|";
-            if (OB08.GetLastStock().Length > 3) Stocks = Stocks + OB08.GetLastStock() + "|";
-            if (OB09.GetLastStock().Length > 3) Stocks = Stocks + OB09.GetLastStock() + "|";
-            if (OB10.GetLastStock().Length > 3) Stocks = Stocks + OB10.GetLastStock() + "|";
-            if (OB11.GetLastStock().Length > 3) Stocks = Stocks + OB11.GetLastStock() + "|";
+            if (OB01.GetLastStock().Length > 3) Stocks = OB01.GetLastStock() + "|"; else Stocks = Stocks + "|";
+            if (OB02.GetLastStock().Length > 3) Stocks = Stocks + OB02.GetLastStock() + "|"; else Stocks = Stocks + "|";
+            if (OB03.GetLastStock().Length > 3) Stocks = Stocks + OB03.GetLastStock() + "|"; else Stocks = Stocks + "|";
+            if (OB04.GetLastStock().Length > 3) Stocks = Stocks + OB04.GetLastStock() + "|"; else Stocks = Stocks + "|";
+            if (OB05.GetLastStock().Length > 3) Stocks = Stocks + OB05.GetLastStock() + "|"; else Stocks = Stocks + "|";
+            if (OB06.GetLastStock().Length > 3) Stocks = Stocks + OB06.GetLastStock() + "|"; else Stocks = Stocks + "|";
+            if (OB07.GetLastStock().Length > 3) Stocks = Stocks + OB07.GetLastStock() + "|"; else Stocks = Stocks + "|";
+            if (OB08.GetLastStock().Length > 3) Stocks = Stocks + OB08.GetLastStock() + "|"; else Stocks = Stocks + "|";
+            if (OB09.GetLastStock().Length > 3) Stocks = Stocks + OB09.GetLastStock() + "|"; else Stocks = Stocks + "|";
+            if (OB10.GetLastStock().Length > 3) Stocks = Stocks + OB10.GetLastStock() + "|"; else Stocks = Stocks + "|";
+            if (OB11.GetLastStock().Length > 3) Stocks = Stocks + OB11.GetLastStock() + "|"; else Stocks = Stocks + "|";
             // No trailing '|' here, so twelve saved names give exactly twelve parts.
             if (OB12.GetLastStock().Length > 3) Stocks = Stocks + OB12.GetLastStock();
             TALRANIA.Net.Wpf.Properties.Settings.Default.WS04Stocks = Stocks;

@@ -56,6 +56,8 @@ namespace TALRANIA.Net.Wpf
                 cboLossGTC.Items.Add(i.ToString());
                 cboProfitGTC.Items.Add(i.ToString());
             }
+            cboLossGTC.SelectedIndex = 0;
+            cboProfitGTC.SelectedIndex = 0;
 
             App.DSetTALRANIA.OnStockBalanceLastData += DSetTALRANIA_OnStockBalanceLastData;
             App.DSetTALRANIA.OnQuoteDataChanged += DSetTALRANIA_OnQuoteDataChanged;
@@ -497,14 +499,13 @@ namespace TALRANIA.Net.Wpf
                 double lastPrice = App.doubletryparse(txtPrice.Text);
                 if (chkStopLoss.IsChecked == true)
                 {
-                    // Both the percent and the price box must be nonzero; the price is compared as
-                    // the literal text "0".
-                    if (App.doubletryparse(txtLossPercent.Text) == 0 || txtLossValue.Text == "0")
+                    // Both the percent and the price box must be nonzero.
+                    if (App.doubletryparse(txtLossPercent.Text) == 0 || App.doubletryparse(txtLossValue.Text) == 0)
                     {
                         ShowMessage("Sell On Drop Trigger Condition must not zero");
                         return false;
                     }
-                    if (App.doubletryparse(txtLossQtyPercent.Text) == 0 || txtLossQtyValue.Text == "0")
+                    if (App.doubletryparse(txtLossQtyPercent.Text) == 0 || App.doubletryparse(txtLossQtyValue.Text) == 0)
                     {
                         ShowMessage("Sell On Drop Quantity must not zero");
                         return false;
@@ -522,12 +523,12 @@ namespace TALRANIA.Net.Wpf
 
                 if (chkTakeProfit.IsChecked == true)
                 {
-                    if (App.doubletryparse(txtProfitPercent.Text) == 0 || txtProfitValue.Text == "0")
+                    if (App.doubletryparse(txtProfitPercent.Text) == 0 || App.doubletryparse(txtProfitValue.Text) == 0)
                     {
                         ShowMessage("Buy On Up Trigger Condition must not zero");
                         return false;
                     }
-                    if (App.doubletryparse(txtProfitQtyPercent.Text) == 0 || txtProfitQtyValue.Text == "0")
+                    if (App.doubletryparse(txtProfitQtyPercent.Text) == 0 || App.doubletryparse(txtProfitQtyValue.Text) == 0)
                     {
                         ShowMessage("Buy On Up Quantity must not zero");
                         return false;

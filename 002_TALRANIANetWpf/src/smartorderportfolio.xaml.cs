@@ -53,6 +53,8 @@ namespace TALRANIA.Net.Wpf
                 cboLossGTC.Items.Add(i.ToString());
                 cboProfitGTC.Items.Add(i.ToString());
             }
+            cboLossGTC.SelectedIndex = 0;
+            cboProfitGTC.SelectedIndex = 0;
             App.DSetTALRANIA.OnStockBalanceLastData += DSetTALRANIA_OnStockBalanceLastData;
             App.DSetTALRANIA.OnQuoteDataChanged += DSetTALRANIA_OnQuoteDataChanged;
            
@@ -503,14 +505,13 @@ namespace TALRANIA.Net.Wpf
             double lastprice = App.doubletryparse(txtPrice.Text);
             if (chkStopLoss.IsChecked.Value == true)
             {
-                // Either box at zero rejects the order. The value box is compared with the literal
-                // "0" set on reset.
-                if (App.doubletryparse(txtLossPercent.Text) == 0 || txtLossValue.Text == "0")
+                // Either box at zero rejects the order.
+                if (App.doubletryparse(txtLossPercent.Text) == 0 || App.doubletryparse(txtLossValue.Text) == 0)
                 {
                     ShowMessage("Stop Loss Trigger Condition must not zero");
                     return false;
                 }
-                if (App.doubletryparse(txtLossQtyPercent.Text) == 0 || txtLossQtyValue.Text=="0")
+                if (App.doubletryparse(txtLossQtyPercent.Text) == 0 || App.doubletryparse(txtLossQtyValue.Text) == 0)
                 {
                     ShowMessage("Stop Loss Quantity must not zero");
                     return false;
@@ -530,12 +531,12 @@ namespace TALRANIA.Net.Wpf
 
             if (chkTakeProfit.IsChecked.Value == true)
             {
-                if (App.doubletryparse(txtProfitPercent.Text) == 0 || txtProfitValue.Text == "0")
+                if (App.doubletryparse(txtProfitPercent.Text) == 0 || App.doubletryparse(txtProfitValue.Text) == 0)
                 {
                     ShowMessage("Take Profit Trigger Condition must not zero");
                     return false;
                 }
-                if (App.doubletryparse(txtProfitQtyPercent.Text) == 0 || txtProfitQtyValue.Text == "0")
+                if (App.doubletryparse(txtProfitQtyPercent.Text) == 0 || App.doubletryparse(txtProfitQtyValue.Text) == 0)
                 {
                     ShowMessage("Take Profit Quantity must not zero");
                     return false;
