@@ -1648,6 +1648,15 @@ namespace TALRANIA.Net.Wpf
                 case eProgramState.eStRun:
                     App.ProcessQueueDatafeed();
                     App.ProcessQueueRtMi();
+                    // A link that stays down for RetryPeriod moves to the other server, and on
+                    // again each RetryPeriod while it finds none; OnConnected then logs on again.
+                    if (AllComm.Connected)
+                        lastConnectTime = DateTime.Now;
+                    else if (DateTime.Now - lastConnectTime > RetryPeriod)
+                    {
+                        App.ChangeServer();
+                        lastConnectTime = DateTime.Now;
+                    }
                     break;
                 case eProgramState.eStStop:
                     App.AllComm.Disconnect();

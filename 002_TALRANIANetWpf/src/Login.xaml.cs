@@ -11,7 +11,9 @@ namespace TALRANIA.Net.Wpf
     public partial class Login : Window
     {
         DispatcherTimer tmrWait = new DispatcherTimer();
-        bool locked = App.LogonState == App.eLogonState.eStPIN;
+        bool locked = App.LogonState != App.eLogonState.eStLogoff;
+        DateTime loginSent;
+        static readonly TimeSpan AnswerWait = new TimeSpan(0, 0, 5);
 
         /// <summary>
         /// Logs on to the server; when the terminal is locked for idleness it only asks the
@@ -40,7 +42,7 @@ namespace TALRANIA.Net.Wpf
 
             if (App.IsAlreadyRunningAndNeedToClose())
             {
-                Application.Current.Shutdown();
+                Close();
                 return;
             }
             App.DSetTALRANIA.OnMessage += DSetTALRANIA_OnMessage;
@@ -51,6 +53,9 @@ namespace TALRANIA.Net.Wpf
         {
             tmrWait.Stop();
             App.DSetTALRANIA.OnMessage -= DSetTALRANIA_OnMessage;
+            // Closed before a logon, the terminal ends through App's stop state.
+            if (!locked && App.ProgramState != App.eProgramState.eStRun)
+                App.ProgramState = App.eProgramState.eStStop;
         }
 
         private void BtnLogin_Click(object sender, RoutedEventArgs e)
@@ -68,7 +73,7 @@ namespace TALRANIA.Net.Wpf
                     txtStatus.Text = "Wrong password.";
                     return;
                 }
-                App.ExitLoginState(App.eLogonState.eStLogin);
+                App.ExitLoginState(App.eLogonState.eStPIN);
                 DialogResult = true;
                 return;
             }
@@ -79,20 +84,30 @@ namespace TALRANIA.Net.Wpf
             App.Relogin();
             txtStatus.Text = "Logging in...";
             btnLogin.IsEnabled = false;
+            loginSent = DateTime.Now;
             tmrWait.Start();
         }
 
         /// <summary>
-        /// The logon answer puts the user's row into the data set.
+        /// The logon answer puts the user's row, with the user's status, into the data set.
         /// </summary>
         private void TmrWait_Tick(object sender, EventArgs e)
         {
-            if (App.DSetTALRANIA.RTUser.FindByUserID(App.DSetTALRANIA.LoginData.UserId) == null)
+            S21DSet.RTUserRow user = App.DSetTALRANIA.RTUser.FindByUserID(App.DSetTALRANIA.LoginData.UserId);
+            if (user == null)
+            {
+                if (DateTime.Now - loginSent < AnswerWait)
+                    return;
+                tmrWait.Stop();
+                btnLogin.IsEnabled = true;
+                txtStatus.Text = "No answer from the server: try again.";
                 return;
+            }
 
             tmrWait.Stop();
+            App.StatusUser = user.StatusUser;
             App.ProgramState = App.eProgramState.eStRun;
-            App.ExitLoginState(App.eLogonState.eStLogin);
+            App.ExitLoginState(App.eLogonState.eStPIN);
             App.paramPINIdleLogout = Properties.Settings.Default.idletime;
 
             MainWindow main = new MainWindow();

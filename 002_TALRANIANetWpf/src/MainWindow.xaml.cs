@@ -58,6 +58,11 @@ namespace TALRANIA.Net.Wpf
                 case "OrderTrackingLayout":
                     App.OrderTrack++;
                     break;
+                case "FavStocksLayout":
+                    FavStocksLayout watchlist = new FavStocksLayout();
+                    ShowControl(watchlist, "Watchlist").Closing += (s, a) => watchlist.CloseFavStock();
+                    watchlist.InitFavStock();
+                    return;
             }
 
             object screen = Activator.CreateInstance(Type.GetType("TALRANIA.Net.Wpf." + name));
@@ -67,10 +72,11 @@ namespace TALRANIA.Net.Wpf
                 ShowControl((UserControl)screen, (string)((MenuItem)sender).Header);
         }
 
-        private void ShowControl(UserControl control, string title)
+        private Window ShowControl(UserControl control, string title)
         {
             Window host = new Window { Title = title, Content = control, Width = 900, Height = 600, Background = Background };
             host.Show();
+            return host;
         }
 
         private Browser ShowBrowser(string title)
@@ -103,6 +109,10 @@ namespace TALRANIA.Net.Wpf
                 new OrderSell().Show();
             else if (e.Key == Key.System && e.SystemKey == Key.W)
                 new OrderWithdraw().Show();
+            else
+                return;
+            // A key forwarded by a workspace control would bubble on to this window's own handler.
+            e.Handled = true;
         }
 
         public void OrderAmend_Click(object sender, RoutedEventArgs e)
@@ -158,12 +168,12 @@ namespace TALRANIA.Net.Wpf
         /// </summary>
         private void TmrIdle_Tick(object sender, EventArgs e)
         {
-            if (App.LogonState != App.eLogonState.eStLogin)
+            if (App.LogonState != App.eLogonState.eStPIN)
                 return;
             if (App.IdleTimeDetector.GetIdleTimeInfo().IdleTime.TotalMinutes < App.paramPINIdleLogout)
                 return;
 
-            App.ExitLoginState(App.eLogonState.eStPIN);
+            App.ExitLoginState(App.eLogonState.eStLogin);
             Login unlock = new Login { Owner = this };
             if (unlock.ShowDialog() != true)
                 Close();

@@ -69,7 +69,7 @@ namespace TALRANIA.Net.Wpf
             if (Keyboard.IsKeyDown(Key.LeftAlt) 
             || Keyboard.IsKeyDown(Key.RightAlt))
             {
-                if (e.Key == Key.W)
+                if (e.SystemKey == Key.W)
                 {
                     BtnWithdraw_Click(sender, new RoutedEventArgs());
                 }

@@ -78,6 +78,7 @@ namespace TALRANIA.Net.Wpf
         private bool DomesticForeign = false;
         private string lastStockId = "";
         private string lastBoard = "";
+        private bool released = false;
         private ObservableCollection<DataBid> dtBid = new ObservableCollection<DataBid>();
         private ObservableCollection<DataOffer> dtOffer = new ObservableCollection<DataOffer>();
         private ObservableCollection<DataOrderbook> dtOrderbook = new ObservableCollection<DataOrderbook>();
@@ -88,6 +89,7 @@ namespace TALRANIA.Net.Wpf
             // Interest and both handlers are released here to match the subscriptions made on
             // load, so an unloaded panel no longer receives updates.
             App.DeinterestingStockIndex(lastStockId);
+            released = true;
             App.DSetTALRANIA.OnQuoteDataChanged -= DSetTALRANIA_OnQuoteDataChanged; // Raised when 'Quote' table data changed
             App.DSetTALRANIA.OnBestQuoteDataChanged -= DSetTALRANIA_OnBestQuoteDataChanged; // Raised when GetBestQuote response received
         }
@@ -96,8 +98,13 @@ namespace TALRANIA.Net.Wpf
         {
             App.DSetTALRANIA.OnQuoteDataChanged += DSetTALRANIA_OnQuoteDataChanged; // Raised when 'Quote' table data changed
             App.DSetTALRANIA.OnBestQuoteDataChanged += DSetTALRANIA_OnBestQuoteDataChanged; // Raised when GetBestQuote response received
-            // Board items are added on every load, so a control loaded more than once lists each
-            // board again.
+            // A panel shown again, as a workspace tab is, asks again for the quote its Unloaded
+            // released; txtStockID holds the code without the board suffix.
+            if (released && lastStockId != "")
+                App.RequestStockQuote(txtStockID.Text, lastBoard);
+            released = false;
+            if (cboBoard.Items.Count > 0)
+                return;
             cboBoard.Items.Add("RG");
             cboBoard.Items.Add("TN");
             cboBoard.Items.Add("NG");

@@ -52,6 +52,7 @@ namespace TALRANIA.Tests
 
             data.AddDataOrder(NewOrder("T-1"));
             data.EnqueueRT(RT(
+                Record<RTUserData>("UserID", "DEMO", "AsSales", "0", "StatusUser", "4"),
                 Record<RTClientData>("ClientID", "C001", "ClientName", "Budi, PT", "Nationality", "I"),
                 Record<RTStockData>("StockID", "BBCA", "StockName", "Bank BCA", "Lot", "100"),
                 new RTTradeLimitData { ClientID = "C001", TradeLimit = "5000000" },
@@ -62,6 +63,7 @@ namespace TALRANIA.Tests
             data.ProcessQueueQuote();
 
             Assert.Equal(new[] { "limit C001 5000000", "saved", "quote BBCA" }, seen);
+            Assert.Equal(4, data.RTUser.FindByUserID("DEMO").StatusUser);
             Assert.Equal("Budi, PT", data.Client.FindByClientID("C001").ClientName);
             Assert.Equal(100, data.getLotSize("BBCA"));
             S21DSet.OrderRow order = data.Order.Single();

@@ -357,6 +357,7 @@ namespace TALRANIA.Net.Data
             public string AsSales { get { return Get<string>(); } set { Set(value); } }
             public string AsDealer { get { return Get<string>(); } set { Set(value); } }
             public string AsController { get { return Get<string>(); } set { Set(value); } }
+            public int StatusUser { get { return Get<int>(); } set { Set(value); } }
         }
         #endregion
 
