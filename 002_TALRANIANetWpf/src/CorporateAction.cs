@@ -11,17 +11,17 @@ namespace TALRANIA.Net.Wpf
     /// </summary>
     internal class CorporateAction
     {
-        public static string UrlBonus = "https://trade.example/Data/caBonus?isJSONStr=1";
-        public static string UrlDividen = "https://trade.example/Data/caDvden?isJSONStr=1";
-        public static string UrlIPO = @"https://trade.example/Data/caIPO?isJSONStr=1";
-        public static string UrlKonversi = "https://trade.example/Data/caCvrse?isJSONStr=1";
-        public static string UrlPublicExpose = "https://trade.example/Data/caPuExp?isJSONStr=1";
-        public static string UrlReverse = "https://trade.example/Data/caRvrse?isJSONStr=1";
-        public static string UrlRight = "https://trade.example/data/caright?isjsonstr=1";
-        public static string UrlRUPSR = "https://trade.example/data/carupsr?isjsonstr=1";
-        public static string UrlRUPSS = "https://trade.example/data/carupss?isjsonstr=1";
-        public static string UrlSplit = "https://trade.example/data/casplit?isjsonstr=1";
-        public static string UrlWarrant = "https://trade.example/data/cawrant?isjsonstr=1";
+        public static string UrlBonus = Intraday.Url + "/Data/caBonus?isJSONStr=1";
+        public static string UrlDividen = Intraday.Url + "/Data/caDvden?isJSONStr=1";
+        public static string UrlIPO = Intraday.Url + @"/Data/caIPO?isJSONStr=1";
+        public static string UrlKonversi = Intraday.Url + "/Data/caCvrse?isJSONStr=1";
+        public static string UrlPublicExpose = Intraday.Url + "/Data/caPuExp?isJSONStr=1";
+        public static string UrlReverse = Intraday.Url + "/Data/caRvrse?isJSONStr=1";
+        public static string UrlRight = Intraday.Url + "/data/caright?isjsonstr=1";
+        public static string UrlRUPSR = Intraday.Url + "/data/carupsr?isjsonstr=1";
+        public static string UrlRUPSS = Intraday.Url + "/data/carupss?isjsonstr=1";
+        public static string UrlSplit = Intraday.Url + "/data/casplit?isjsonstr=1";
+        public static string UrlWarrant = Intraday.Url + "/data/cawrant?isjsonstr=1";
 
         /// <summary>
         /// Shared base for corporate action rows. Derived types must supply GetKeyDateTimes,

@@ -8,8 +8,8 @@ namespace TALRANIA.Net.Wpf
 {
     internal class Intraday
     {
-        public static string Server = "https://trade.example/Intraday/";
-        public static string Url = "https://trade.example";
+        public static string Server = Properties.Settings.Default.WebServer + "/Intraday/";
+        public static string Url = Properties.Settings.Default.WebServer;
 
         /// <summary>
         /// Runs one HTTP call on a BackgroundWorker and hands the result to a callback. The
@@ -385,9 +385,9 @@ namespace TALRANIA.Net.Wpf
         {
             // Looks up by market order ID when one is given. Otherwise it queries by stock, side
             // and price.
-            string url = $"https://trade.example/WebConsole/Intraday/OrderTracking2?marketOrderID={MarketOrderID}";
+            string url = $"{Url}/WebConsole/Intraday/OrderTracking2?marketOrderID={MarketOrderID}";
             if (string.IsNullOrEmpty(MarketOrderID))
-                url = $"https://trade.example/WebConsole/Intraday/OrderTracking2?stock={Stock}&side={Side}&price={Price}&n=0&p=0";
+                url = $"{Url}/WebConsole/Intraday/OrderTracking2?stock={Stock}&side={Side}&price={Price}&n=0&p=0";
 
             OrderTrack res = new OrderTrack();
             try
@@ -449,7 +449,7 @@ namespace TALRANIA.Net.Wpf
         /// </summary>
         public static PersonData GetPersonData(string ClientID)
         {
-            string url = $"https://report.example/service/ReportService.svc/GetClientData?ClientID={ClientID}";
+            string url = $"{Url}/service/ReportService.svc/GetClientData?ClientID={ClientID}";
             PersonData res = new PersonData();
             try
             {

@@ -15,7 +15,7 @@ namespace TALRANIA.Net.Wpf
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            string path = "https://trade.example/CompanyProfile?StockID=AALI&UserID=" + App.DSetTALRANIA.LoginData.UserId;
+            string path = Intraday.Url + "/CompanyProfile?StockID=AALI&UserID=" + App.DSetTALRANIA.LoginData.UserId;
 
             try
             {

@@ -118,7 +118,7 @@ namespace TALRANIA.Net.Wpf {
         /// </summary>
         private void RequestJson01()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=PREOP";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=PREOP";
 
             try
             {
@@ -173,7 +173,7 @@ namespace TALRANIA.Net.Wpf {
         #region PreOp TN 
         private void RequestJson02()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=PREOP_TN";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=PREOP_TN";
 
             try
             {
@@ -218,7 +218,7 @@ namespace TALRANIA.Net.Wpf {
         #region PreOp NG 
         private void RequestJson03()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=PREOP_NG";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=PREOP_NG";
 
             try
             {
@@ -268,7 +268,7 @@ namespace TALRANIA.Net.Wpf {
         /// </summary>
         private void RequestJson04()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=ORDI";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=ORDI";
 
 
             try
@@ -323,7 +323,7 @@ namespace TALRANIA.Net.Wpf {
         #region Ordi TN 
         private void RequestJson05()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=ORDI_TN";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=ORDI_TN";
 
             try
             {
@@ -370,7 +370,7 @@ namespace TALRANIA.Net.Wpf {
         #region Ordi NG 
         private void RequestJson06()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=ORDI_NG";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=ORDI_NG";
 
             try
             {
@@ -415,7 +415,7 @@ namespace TALRANIA.Net.Wpf {
         #region Wari RG 
         private void RequestJson07()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=WARI";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=WARI";
 
             try
             {
@@ -461,7 +461,7 @@ namespace TALRANIA.Net.Wpf {
         #region Wari TN 
         private void RequestJson08()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=WARI_TN";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=WARI_TN";
 
             try
             {
@@ -505,7 +505,7 @@ namespace TALRANIA.Net.Wpf {
         #region Wari NG 
         private void RequestJson09()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=WARI_NG";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=WARI_NG";
 
             try
             {
@@ -551,7 +551,7 @@ namespace TALRANIA.Net.Wpf {
         #region Muti RG 
         private void RequestJson10()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=MUTI";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=MUTI";
 
             try
             {
@@ -595,7 +595,7 @@ namespace TALRANIA.Net.Wpf {
         #region Muti TN 
         private void RequestJson11()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=MUTI_TN";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=MUTI_TN";
 
             try
             {
@@ -639,7 +639,7 @@ namespace TALRANIA.Net.Wpf {
         #region Muti NG 
         private void RequestJson12()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=MUTI_NG";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=MUTI_NG";
 
             try
             {
@@ -683,7 +683,7 @@ namespace TALRANIA.Net.Wpf {
         #region Acc RG 
         private void RequestJson13()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=ACCEL";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=ACCEL";
 
             try
             {
@@ -730,7 +730,7 @@ namespace TALRANIA.Net.Wpf {
         #region Acc TN 
         private void RequestJson14()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=ACCEL_TN";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=ACCEL_TN";
 
             try
             {
@@ -774,7 +774,7 @@ namespace TALRANIA.Net.Wpf {
         #region Acc NG 
         private void RequestJson15()
         {
-            string url = "https://trade.example/WebConsole/Intraday/IndexQuote2?index=ACCEL_NG";
+            string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=ACCEL_NG";
 
             try
             {

@@ -69,7 +69,7 @@ namespace TALRANIA.Net.Wpf
             tbClientName.Text = App.DSetTALRANIA.Client[cboClientID.SelectedIndex].ClientName;
 
             // The client ID is appended to the query string as is, without encoding.
-            string url = "https://reports.example/service/ReportService.svc/GetClientData?ClientID=" + clientid;
+            string url = Intraday.Url + "/service/ReportService.svc/GetClientData?ClientID=" + clientid;
             try
             {
                 HttpWebRequestState<PersonData> httpReq = new HttpWebRequestState<PersonData>();

@@ -16,7 +16,7 @@ namespace TALRANIA.Net.Wpf
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            string url = "https://aotrade.broker.example/Screener?UserID=TEST_ONLY&UserLoginToken=TEST_ONLY";
+            string url = Intraday.Url + "/Screener?UserID=TEST_ONLY&UserLoginToken=TEST_ONLY";
             try
             {
                 // The page is opened only when the remote check succeeds. Any exception from that

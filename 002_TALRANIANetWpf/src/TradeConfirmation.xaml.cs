@@ -87,7 +87,7 @@ namespace TALRANIA.Net.Wpf
             // Reads the client before the null-date check, so a SelectedIndex of -1 throws here
             // even when no request would be sent.
             string ID = App.DSetTALRANIA.Client[cboClientID.SelectedIndex].ClientID;
-            string url = "https://aoreport.example/service/ReportService.svc/GenerateTC?ClientID=" + ID;
+            string url = Intraday.Url + "/service/ReportService.svc/GenerateTC?ClientID=" + ID;
 
             if (dtPicker.SelectedDate == null)
                 return;
@@ -226,7 +226,7 @@ namespace TALRANIA.Net.Wpf
         public List<TCHeader> GetClientDataOld(String ClientID, String Tgl)
         {
             List<TCHeader> items = new List<TCHeader>();
-            string url = "https://aoreport.example/service/ReportService.svc/GenerateTC?ClientID=" + cboClientID.Text;
+            string url = Intraday.Url + "/service/ReportService.svc/GenerateTC?ClientID=" + cboClientID.Text;
 
             if (dtPicker.SelectedDate == null)
                 return null;

@@ -35,9 +35,9 @@ public partial class WebReporting : Window
             }
  
             if (App.LogonState != App.eLogonState.eStPIN)
-                webBrowser.Navigate("https://reports.example/Default.aspx");
+                webBrowser.Navigate(Intraday.Url + "/Default.aspx");
             else
-                webBrowser.Navigate("https://reports.example/Default.aspx?uid=" + uid + "&ep=" + tstamp.ToString() + "&dg=" + sb.ToString());
+                webBrowser.Navigate(Intraday.Url + "/Default.aspx?uid=" + uid + "&ep=" + tstamp.ToString() + "&dg=" + sb.ToString());
 
         }
 

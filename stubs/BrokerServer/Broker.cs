@@ -19,10 +19,11 @@ namespace TALRANIA.BrokerServer
     /// in full at that price; the trade goes to the trade lists, the live-trade feeds and the
     /// quotes of the sessions that asked for them.
     /// </summary>
-    internal class Broker
+    internal partial class Broker
     {
         const char FieldSeparator = FieldRecord.FieldSeparator;
         const char RecordSeparator = FieldRecord.RecordSeparator;
+        const string OwnBrokerID = "XX";
 
         private class Session
         {
@@ -65,6 +66,8 @@ namespace TALRANIA.BrokerServer
             _priceFraksi = read("PriceFraksi");
             _brokers = read("Broker");
             _boards = read("Board");
+            _corporateActions = read("CorporateAction");
+            _personalData = read("PersonalData");
         }
 
         #region Sessions
@@ -350,7 +353,7 @@ namespace TALRANIA.BrokerServer
 
             string counterpart = _brokers.Count > 0 ? _brokers[_trades.Count % _brokers.Count]["BrokerID"] : "";
             MIRTTradeData trade = new MIRTTradeData();
-            foreach (string field in new[] { "ClientID", "StockID", "BuySell", "OrderID", "MarketOrderID" })
+            foreach (string field in new[] { "ClientID", "StockID", "BuySell", "OrderID", "MarketOrderID", "BoardID" })
                 trade.Values[field] = order.Values[field];
             trade.Values["OrderTime"] = order.Values["EntryTime"];
             trade.Values["TradeTime"] = now;
@@ -378,7 +381,7 @@ namespace TALRANIA.BrokerServer
             LiveTradeFrameData live = new LiveTradeFrameData
             {
                 Code = stock["StockID"], Time = DateTime.Now.ToString("HHmmss"), Price = Text(best), Volume = Text(volume),
-                Buyer = buy ? "XX" : counterpart, BuyerType = "D", Seller = buy ? counterpart : "XX", SellerType = "D",
+                Buyer = buy ? OwnBrokerID : counterpart, BuyerType = "D", Seller = buy ? counterpart : OwnBrokerID, SellerType = "D",
                 Change = Text(best - Number(Field(stock, "PrevClosePrice")))
             };
             foreach (Session session in _sessions.Values)

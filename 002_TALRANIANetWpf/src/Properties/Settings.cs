@@ -3,8 +3,8 @@ using System.Configuration;
 namespace TALRANIA.Net.Wpf.Properties
 {
     /// <summary>
-    /// The terminal's user settings: screen choices, and the servers it connects to (the first
-    /// one tried, then the other).
+    /// The terminal's user settings: screen choices, the servers it connects to (the first
+    /// one tried, then the other) and the root of the web services.
     /// </summary>
     internal sealed class Settings : ApplicationSettingsBase
     {
@@ -125,6 +125,17 @@ namespace TALRANIA.Net.Wpf.Properties
         {
             get { return (int)this["Port2"]; }
             set { this["Port2"] = value; }
+        }
+
+        /// <summary>
+        /// The root of the broker's web services, every host of them.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("http://127.0.0.1:7789")]
+        public string WebServer
+        {
+            get { return (string)this["WebServer"]; }
+            set { this["WebServer"] = value; }
         }
     }
 }
