@@ -42,6 +42,14 @@ namespace TALRANIA.BrokerServer
             public string SellerType;
             public string BuyerOrder;
             public string SellerOrder;
+
+            /// <summary>
+            /// True for the trade's stock code, with or without its board: "XY-R" or "XY-RTN".
+            /// </summary>
+            public bool Of(string code)
+            {
+                return Stock == code || Stock + Board == code;
+            }
         }
 
         #region Listener
@@ -112,7 +120,7 @@ namespace TALRANIA.BrokerServer
                 case "/webconsole/intraday/ordertracking2":
                     return OrderTracking(query["marketOrderID"], query["stock"], query["side"], query["price"]);
                 case "/service/reportservice.svc/getclientdata":
-                    return (object)_personalData.FirstOrDefault(p => Field(p, "CLIENTID") == query["ClientID"]) ?? new Dictionary<string, string>();
+                    return PersonalData(query["ClientID"]);
                 case "/service/reportservice.svc/generatetc":
                     return TradeConfirmation(query["ClientID"] ?? "", query["Date"] ?? "");
             }
@@ -125,6 +133,14 @@ namespace TALRANIA.BrokerServer
 
         #region Trades
         /// <summary>
+        /// D for a domestic client (nationality I), F for a foreign one.
+        /// </summary>
+        private string InvestorType(string clientID)
+        {
+            return Field(Client(clientID), "Nationality") == "I" ? "D" : "F";
+        }
+
+        /// <summary>
         /// Every trade with both of its sides: the broker's own code and its client's investor
         /// type (D domestic, F foreign) on one, the counterpart broker, domestic, on the other.
         /// </summary>
@@ -134,7 +150,7 @@ namespace TALRANIA.BrokerServer
             foreach (MIRTTradeData trade in _trades)
             {
                 bool buy = trade.Values["BuySell"] == "B";
-                string own = Field(Client(trade.Values["ClientID"]), "Nationality") == "I" ? "D" : "F";
+                string own = InvestorType(trade.Values["ClientID"]);
                 string counterpart = trade.Values["CounterPartBrokerID"];
                 trades.Add(new WebTrade
                 {
@@ -155,7 +171,7 @@ namespace TALRANIA.BrokerServer
             string stock = (string)request["stock"] ?? "";
             int seq = (int)Number((string)request["seq"]);
             int count = (int)Number((string)request["count"]);
-            return WebTrades().Where(t => (t.Stock == stock || t.Stock + t.Board == stock) && t.Id > seq).Reverse().Take(count)
+            return WebTrades().Where(t => t.Of(stock) && t.Id > seq).Reverse().Take(count)
                 .Select(t => new { Trade = t, Hour = DateTime.Today.Add(TimeSpan.Parse(t.Time)) })
                 .Select(t => new
                 {
@@ -182,7 +198,7 @@ namespace TALRANIA.BrokerServer
                     for (int side = 0; side < 2; side++)
                     {
                         string broker = side == 0 ? t.Buyer : t.Seller;
-                        if (!type.Contains(side == 0 ? t.BuyerType : t.SellerType) || (byStock ? broker != filter : t.Stock != filter && t.Stock + t.Board != filter))
+                        if (!type.Contains(side == 0 ? t.BuyerType : t.SellerType) || (byStock ? broker != filter : !t.Of(filter)))
                             continue;
                         string key = byStock ? t.Stock : broker;
                         if (!rows.ContainsKey(key))
@@ -229,6 +245,11 @@ namespace TALRANIA.BrokerServer
         #endregion
 
         #region Orders and reports
+        private Dictionary<string, string> PersonalData(string clientID)
+        {
+            return _personalData.FirstOrDefault(p => Field(p, "CLIENTID") == clientID) ?? new Dictionary<string, string>();
+        }
+
         /// <summary>
         /// The orders at one stock, side and price, in the order they came in: those of the given
         /// market order, or those asked for by stock, side and price. Withdrawn orders are left out.
@@ -253,7 +274,7 @@ namespace TALRANIA.BrokerServer
                 {
                     orderID = o.Values["MarketOrderID"], volume = Number(o.Values["OrderVolume"]), outstanding = Number(o.Values["OutstandingVolume"]),
                     index = i + 1, orderTime = o.Values["EntryTime"],
-                    investorType = Field(Client(o.Values["ClientID"]), "Nationality") == "I" ? "D" : "F", linkedOrderNumber = ""
+                    investorType = InvestorType(o.Values["ClientID"]), linkedOrderNumber = ""
                 }).ToArray(),
                 cumVol = outstanding, cumVal = outstanding * orderPrice, cumOrds = queue.Count
             };
@@ -268,7 +289,7 @@ namespace TALRANIA.BrokerServer
             string[] mdy = Regex.Split(date, "\\D+");
             bool today = mdy.Length == 3 && new DateTime((int)Number(mdy[2]), (int)Number(mdy[0]), (int)Number(mdy[1])) == DateTime.Today;
             Dictionary<string, string> client = Client(clientID);
-            Dictionary<string, string> person = _personalData.FirstOrDefault(p => Field(p, "CLIENTID") == clientID) ?? new Dictionary<string, string>();
+            Dictionary<string, string> person = PersonalData(clientID);
             List<MIRTTradeData> trades = today ? _trades.Where(t => t.Values["ClientID"] == clientID).ToList() : new List<MIRTTradeData>();
             Func<string, object[]> detail = buySell => trades.Where(t => t.Values["BuySell"] == buySell).Select(t => new
             {
