@@ -5,7 +5,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Net.Security;
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using TALRANIA.SecureMultiSocket;
@@ -15,28 +17,51 @@ namespace TALRANIA.Tests
 {
     public class SecuredAndUdpTests
     {
-        private static void OpenSsl(string arguments)
+        private static string OpenSsl(string arguments)
         {
-            Process run = Process.Start(new ProcessStartInfo("openssl", arguments) { UseShellExecute = false, RedirectStandardError = true });
+            Process run = Process.Start(new ProcessStartInfo("openssl", arguments)
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            string output = run.StandardOutput.ReadToEnd();
             run.StandardError.ReadToEnd();
             run.WaitForExit();
             Assert.Equal(0, run.ExitCode);
+            return output.Trim();
         }
+
+        private static bool certificatesMade;
 
         /// <summary>
         /// The server's certificate and the client's, where the library looks for them: the
-        /// working folder.
+        /// working folder. The library keeps the first one it loads, so they are made once. The
+        /// server's names 127.0.0.1 and goes into the user's trusted roots, as the client accepts
+        /// no other.
         /// </summary>
         private static void MakeCertificates()
+        {
+            if (certificatesMade)
+                return;
+            string cert = MakeCertificate("online.pfx");
+            OpenSsl("x509 -in " + cert + " -outform der -out client.cer");
+            string roots = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "new-certs", "Trust");
+            Directory.CreateDirectory(roots);
+            File.Copy(cert, Path.Combine(roots, OpenSsl("x509 -hash -noout -in " + cert) + ".0"), true);
+            certificatesMade = true;
+        }
+
+        /// <summary>
+        /// A certificate for 127.0.0.1 with its key in the given pfx; returns its PEM file.
+        /// </summary>
+        private static string MakeCertificate(string pfx)
         {
             string folder = Path.Combine(Path.GetTempPath(), "tls-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             string key = Path.Combine(folder, "key.pem");
             string cert = Path.Combine(folder, "cert.pem");
-            OpenSsl("req -x509 -newkey rsa:2048 -nodes -keyout " + key + " -out " + cert + " -days 2 -subj /CN=localhost");
-            OpenSsl("pkcs12 -export -in " + cert + " -inkey " + key + " -out online.pfx -passout pass:CERTIFICATE_PASSWORD" +
+            OpenSsl("req -x509 -newkey rsa:2048 -nodes -keyout " + key + " -out " + cert + " -days 2 -subj /CN=127.0.0.1" +
+                " -addext subjectAltName=IP:127.0.0.1");
+            OpenSsl("pkcs12 -export -in " + cert + " -inkey " + key + " -out " + pfx + " -passout pass:CERTIFICATE_PASSWORD" +
                 " -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1");
-            OpenSsl("x509 -in " + cert + " -outform der -out client.cer");
+            return cert;
         }
 
         [Fact]
@@ -111,9 +136,18 @@ namespace TALRANIA.Tests
             }
         }
 
-        [Fact]
-        public void SecuredClientWhosePeerSpeaksNoTlsSendsNothingInPlainText()
+        /// <summary>
+        /// The peer on the secured port either speaks no TLS or offers a certificate that no
+        /// root of this machine vouches for. Either way the client neither connects nor sends.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SecuredClientWhosePeerIsNotTrustedSendsNothing(bool peerSpeaksTls)
         {
+            string untrusted = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pfx");
+            if (peerSpeaksTls)
+                MakeCertificate(untrusted);
             MemoryStream atPeer = new MemoryStream();
             TcpListener peer = new TcpListener(IPAddress.Loopback, 80);
             peer.Start();
@@ -130,10 +164,18 @@ namespace TALRANIA.Tests
                             int read;
                             try
                             {
-                                while ((read = link.GetStream().Read(buffer, 0, buffer.Length)) > 0)
+                                Stream stream = link.GetStream();
+                                if (peerSpeaksTls)
+                                {
+                                    stream.Read(buffer, 0, 3);
+                                    SslStream tls = new SslStream(stream);
+                                    tls.AuthenticateAsServer(new X509Certificate2(untrusted, "CERTIFICATE_PASSWORD"));
+                                    stream = tls;
+                                }
+                                while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
                                     lock (atPeer) atPeer.Write(buffer, 0, read);
                             }
-                            catch (IOException) { }
+                            catch (Exception) { }
                         }) { IsBackground = true }.Start();
                     }
                 }

@@ -66,11 +66,12 @@ namespace TALRANIA.Tests
             try
             {
                 client.SendDataRT(Text("early"));
-                client.Connect("127.0.0.1", port);
+                client.Connect("localhost", port);
                 System.Threading.Thread.Sleep(300);
                 server.StartListen();
 
-                // The client tries again after its reconnect countdown of some seconds.
+                // The client tries again, at the address it found for the name, after its reconnect
+                // countdown of some seconds.
                 Assert.True(Loopback.WaitFor(() => atServer.Count == 1, 60000));
                 Assert.Equal("early", atServer.Single());
             }

@@ -267,7 +267,8 @@ namespace TALRANIA.SecureMultiSocket
             // The socket must be an AppSocket, because the subscription below dereferences the
             // cast result.
             AppSocket appsocket = socket as AppSocket;
-            _allConnections.Add(appsocket);
+            lock (_allConnections)
+                _allConnections.Add(appsocket);
             // New connections are reported from this handler. OnNewConnection therefore fires when
             // the identification frame arrives, not when the socket is added.
             appsocket.OnIdn += new EventHandler<IdnDataEventArgs>(theSocket_OnIdn);
@@ -299,7 +300,8 @@ namespace TALRANIA.SecureMultiSocket
             // only skips the trace when the list is empty.
             if (_allConnections.Count > 0)
             {
-                _allConnections.Remove(socket as AppSocket);
+                lock (_allConnections)
+                    _allConnections.Remove(socket as AppSocket);
                 System.Diagnostics.Trace.WriteLine("AppSRunner: RemoveSocket " + _allConnections.Count.ToString());
             }
         }
@@ -515,7 +517,9 @@ namespace TALRANIA.SecureMultiSocket
         {
             // Iterates a copy, so removals inside the loop and in handlers raised by Process do
             // not disturb the pass.
-            AppSocket [] allConnections = _allConnections.ToArray ();
+            AppSocket [] allConnections;
+            lock (_allConnections)
+                allConnections = _allConnections.ToArray ();
             for (int i = 0; i < allConnections.Length; i++)
             {
 
@@ -534,9 +538,11 @@ namespace TALRANIA.SecureMultiSocket
                 {
                     theSocket.Disconnect();
                     theSocket.Dispose();
-                    _allConnections.Remove(theSocket);
+                    lock (_allConnections)
+                        _allConnections.Remove(theSocket);
                     Trace.WriteLine(ex.Message , "AppSocketRunner Exception");
                     Trace.WriteLine(ex.StackTrace, "AppSocketRunner Exception");
+                    continue;
                 }
 
                 // Only Disconnected is acted on here, while the secure runner also acts on
@@ -550,7 +556,11 @@ namespace TALRANIA.SecureMultiSocket
                     if (_auto_connect)
                         theSocket.Connect(theSocket.RemoteHost.ToString(), theSocket.RemotePort);
                     else
-                        _allConnections.Remove(theSocket);
+                    {
+                        lock (_allConnections)
+                            _allConnections.Remove(theSocket);
+                        InvokeOnConnectionDropped(new DisconnectedEventArgs(theSocket));
+                    }
                 }
             }
         }

@@ -36,7 +36,7 @@ namespace TALRANIA.SecureMultiSocket
         private bool disposed = false;
         private List<ISocket> _allconnection = new List<ISocket>();
         private List<ISocket> _allconnectionSecured = new List<ISocket>();
-        private short _packet_ctr = 0;
+        private int _packet_ctr = 0;
         private long _connection_id;
         private IPAddress _remotehost;
         private int _remoteport;
@@ -753,7 +753,7 @@ namespace TALRANIA.SecureMultiSocket
                 return;
 
             // send data to idlest unit
-            socket.SendData(transmitedData, _packet_ctr++, channel);
+            socket.SendData(transmitedData, (short)(Interlocked.Increment(ref _packet_ctr) - 1), channel);
         }
         //---------------------------------------------------------------------
         private void send_via_idlest_unsecured(byte[] transmitedData, short channel)
@@ -782,7 +782,7 @@ namespace TALRANIA.SecureMultiSocket
                 return;
 
             // send data to idlest unit
-            socket.SendData(transmitedData, _packet_ctr++, channel);
+            socket.SendData(transmitedData, (short)(Interlocked.Increment(ref _packet_ctr) - 1), channel);
         }
         //---------------------------------------------------------------------
         private void send_via_idlest_secured(byte[] transmitedData, short channel)
@@ -810,7 +810,7 @@ namespace TALRANIA.SecureMultiSocket
                 return;
 
             // send data to idlest unit
-            socket.SendData(transmitedData, _packet_ctr++, channel);
+            socket.SendData(transmitedData, (short)(Interlocked.Increment(ref _packet_ctr) - 1), channel);
         }
         #endregion
         #region invoke receive event handlers
@@ -1363,7 +1363,7 @@ namespace TALRANIA.SecureMultiSocket
                 }
             }
 
-            _remotehost = IPAddress.Parse(host);
+            _remotehost = Array.Find(Dns.GetHostAddresses(host), a => a.AddressFamily == AddressFamily.InterNetwork);
             _remoteport = port;
             _reconnect = true;
 

@@ -250,6 +250,7 @@ namespace TALRANIA.SecureMultiSocket
 			catch (SocketException)
 			{
 				//End Accepting
+				return;
 			}
 			catch (ObjectDisposedException)
 			{
@@ -259,6 +260,7 @@ namespace TALRANIA.SecureMultiSocket
 			catch (InvalidOperationException)
 			{
 				//End Accepting
+				return;
 			}
 			catch (Exception ex)
 			{
@@ -310,7 +312,7 @@ namespace TALRANIA.SecureMultiSocket
 
 				sss.AddSocket(sk);
 
-				this.ServerSockets.Add(sss);
+				this.AddServerSocket(sss);
 
 				this.InvokeOnNewClient(this, new NewClientEventArgs(sss));
 			}
@@ -338,7 +340,7 @@ namespace TALRANIA.SecureMultiSocket
 
 			this.InvokeOnDisconnected(this, new DisconnectedEventArgs(sss));
 
-			this.ServerSockets.Remove(sss);
+			this.RemoveServerSocket(sss);
 
 			sss.Dispose();
 		}

@@ -337,12 +337,14 @@ namespace TALRANIA.SecureMultiSocket
                 {
                     SecureServerSocketThread rc = null;
 
-                    SecureServerSocketThread[] rt = ActiveThreadList.ToArray();
+                    SecureServerSocketThread[] rt;
+                    lock (ActiveThreadList)
+                        rt = ActiveThreadList.ToArray();
                     for (int i = 0; i < rt.Length; i++)
                     {
                         // Workers are matched by ConnectionId, so the first worker whose channel
                         // has the same id is the one released.
-                        if (rt[i].ChannelHandled.ConnectionId == runned.ConnectionId)
+                        if (rt[i].ChannelHandled != null && rt[i].ChannelHandled.ConnectionId == runned.ConnectionId)
                         {
                             rc = rt[i];
                             break;
@@ -360,9 +362,11 @@ namespace TALRANIA.SecureMultiSocket
                         lock (PasiveThreadList)
                         {
                             // At most 50 idle workers are kept for reuse. A worker not added here
-                            // is no longer held by either list.
+                            // is stopped.
                             if (PasiveThreadList.Count < 50)
                                 PasiveThreadList.Add(rc);
+                            else
+                                rc.Stop();
                         }
 
                         System.Console.WriteLine("U Active/Pasive " + ActiveThreadList.Count.ToString() + "/" + PasiveThreadList.Count.ToString());
@@ -398,7 +402,7 @@ namespace TALRANIA.SecureMultiSocket
         List<ISocket> _allconnection = new List<ISocket>();
         List<ISocket> _allconnectionSecured = new List<ISocket>();
 
-        short _packet_ctr = 0;
+        int _packet_ctr = 0;
 
         UdpServer _udp = new UdpServer();
         bool useUdp = false;
@@ -587,8 +591,7 @@ namespace TALRANIA.SecureMultiSocket
                 checkSequence.Add(new bool[256]);
 
             // A counter already seen returns here, so a duplicate is neither dispatched nor
-            // acknowledged again. Flags are never cleared, so a counter value counts as seen for
-            // the life of this object.
+            // acknowledged again.
             if (checkSequence[para][bit])
                 return;
             checkSequence[para][bit] = true;
@@ -836,9 +839,9 @@ namespace TALRANIA.SecureMultiSocket
 
             if (czidlest == null) return;
 
-            // The counter is a short, so with the default unchecked arithmetic it wraps from 32767
-            // to -32768. Every send on any channel consumes one value.
-            czidlest.SendData(transmitedData, _packet_ctr++, channel);
+            // The counter goes out as a short, so it wraps from 32767 to -32768. Every send on any
+            // channel, from any thread, takes its own value.
+            czidlest.SendData(transmitedData, (short)(Interlocked.Increment(ref _packet_ctr) - 1), channel);
         }
 
         /// <summary>
@@ -869,7 +872,7 @@ namespace TALRANIA.SecureMultiSocket
 
             if (czidlest == null) return;
 
-            czidlest.SendData(transmitedData, _packet_ctr++, channel);
+            czidlest.SendData(transmitedData, (short)(Interlocked.Increment(ref _packet_ctr) - 1), channel);
         }
 
         /// <summary>
@@ -900,7 +903,7 @@ namespace TALRANIA.SecureMultiSocket
 
             if (czidlest == null) return;
 
-            czidlest.SendData(transmitedData, _packet_ctr++, channel);
+            czidlest.SendData(transmitedData, (short)(Interlocked.Increment(ref _packet_ctr) - 1), channel);
         }
 
         void InvokeOnReceiveDataRt(ReceiveEventArgs ea)
@@ -1429,8 +1432,13 @@ namespace TALRANIA.SecureMultiSocket
                 //Drop socket if corrupt
                 if (s.ConnectionState == EnumSocketState.StateDisconnected)
                 {
-                    _allconnection.Remove(s);
-                    if (_allconnection.Count == 0)
+                    bool last;
+                    lock (_allconnection)
+                    {
+                        _allconnection.Remove(s);
+                        last = _allconnection.Count == 0;
+                    }
+                    if (last)
                     {
                         if (OnDisconnected != null) OnDisconnected(this, new DisconnectedEventArgs(s));
                     }

@@ -251,8 +251,11 @@ namespace TALRANIA.SecureMultiSocket
             // The cast yields null for a socket that is not a SecureSocket. That null is stored
             // and later skipped by Process. The returned value is the count after the add, so the
             // first socket gets 1.
-            _AllConnection.Add(socket as SecureSocket);
-            return _AllConnection.Count;
+            lock (_AllConnection)
+            {
+                _AllConnection.Add(socket as SecureSocket);
+                return _AllConnection.Count;
+            }
         }
 
         /// <summary>
@@ -264,7 +267,8 @@ namespace TALRANIA.SecureMultiSocket
         {
             // Removes the first matching entry. A socket that is not in the list leaves it
             // unchanged.
-            _AllConnection.Remove(socket as SecureSocket);
+            lock (_AllConnection)
+                _AllConnection.Remove(socket as SecureSocket);
         }
 
         public int ConnectionCount
@@ -279,10 +283,11 @@ namespace TALRANIA.SecureMultiSocket
                 // Copies the current list, so callers can change the returned collection without
                 // touching the runner's own list.
                 System.Collections.ObjectModel.Collection<ISocket> coll = new System.Collections.ObjectModel.Collection<ISocket> ();
-                foreach (ISocket soc in _AllConnection)
-                {
-                    coll.Add(soc);
-                }
+                lock (_AllConnection)
+                    foreach (ISocket soc in _AllConnection)
+                    {
+                        coll.Add(soc);
+                    }
                 return new System.Collections.ObjectModel.Collection<ISocket>(coll);
             }
         }
@@ -481,7 +486,9 @@ namespace TALRANIA.SecureMultiSocket
         {
             // Works on a copy. Sockets added or dropped while a pass runs, including from handlers
             // raised inside Process, take effect on the next pass.
-            SecureSocket [] allConnections = _AllConnection.ToArray();
+            SecureSocket [] allConnections;
+            lock (_AllConnection)
+                allConnections = _AllConnection.ToArray();
             for (int i = 0; i < allConnections.Length; i++)
             {
 
