@@ -131,8 +131,8 @@ namespace BackgroundLoader
                     entry.AssemblyName = Path.GetFileName(files[i]);
                     entry.localState = FileSyncState.Unknown;
 
-                    // Loading from bytes leaves the file on disk unlocked.
-                    Version ver = Assembly.Load(File.ReadAllBytes(files[i])).GetName().Version;
+                    // Reading the name alone loads nothing and leaves the file on disk unlocked.
+                    Version ver = System.Reflection.AssemblyName.GetAssemblyName(files[i]).Version;
                     entry.AssemblyVersion = new Version(ver.Major, ver.Minor, ver.Build, ver.Revision);
                     ver = null;
 
@@ -283,9 +283,17 @@ namespace BackgroundLoader
             if (folderPath.EndsWith(Path.DirectorySeparatorChar.ToString()) == false) folderPath += Path.DirectorySeparatorChar;
             if (File.Exists(folderPath + entry.AssemblyName) == false) return false;
 
-            // A file at the required version or newer counts as present.
-            if (Assembly.ReflectionOnlyLoadFrom(folderPath + entry.AssemblyName).GetName().Version <
-                entry.AssemblyVersion) return false;
+            // A file at the required version or newer counts as present; one that is no assembly
+            // does not. Reading the name alone loads nothing and leaves the file unlocked.
+            try
+            {
+                if (System.Reflection.AssemblyName.GetAssemblyName(folderPath + entry.AssemblyName).Version <
+                    entry.AssemblyVersion) return false;
+            }
+            catch (BadImageFormatException)
+            {
+                return false;
+            }
 
             return true;
         }

@@ -99,20 +99,23 @@ namespace TALRANIA.Tests
             string folder = NewFolder();
             MakeAssembly(folder, "Present", "3.0.0.0");
             MakeAssembly(folder, "TooOld", "1.0.0.0");
+            File.WriteAllBytes(Path.Combine(folder, "Truncated.dll"), new byte[] { 0x4D, 0x5A, 0x90 });
             Collection<RepoTools> local = new Collection<RepoTools>
             {
                 Entry("Present.dll", "3.0.0.0"),
                 Entry("TooOld.dll", "2.0.0.0"),
-                Entry("Missing.dll", "1.0.0.0")
+                Entry("Missing.dll", "1.0.0.0"),
+                Entry("Truncated.dll", "1.0.0.0")
             };
             foreach (RepoTools entry in local)
                 entry.LocalState = RepoTools.FileSyncState.Lag;
 
             Assert.False(RepoTools.EvaluateDownloadCompleteness(local, folder));
             Assert.Equal(
-                new[] { RepoTools.FileSyncState.Updated, RepoTools.FileSyncState.Lag, RepoTools.FileSyncState.Lag },
+                new[] { RepoTools.FileSyncState.Updated, RepoTools.FileSyncState.Lag, RepoTools.FileSyncState.Lag, RepoTools.FileSyncState.Lag },
                 local.Select(r => r.LocalState).ToArray());
 
+            local.RemoveAt(3);
             local.RemoveAt(2);
             local.RemoveAt(1);
             Assert.True(RepoTools.EvaluateDownloadCompleteness(local, folder));
