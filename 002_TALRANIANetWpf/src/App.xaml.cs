@@ -44,7 +44,7 @@ namespace TALRANIA.Net.Wpf
 
         public static bool forceShutDown = false;
         public static int paramPINIdleLogout = 5;
-        public static int ClientOrderId = 1;
+        public static long ClientOrderId = 1;
         public static int MaxLotPerOrder = 50000;
         public static bool isChangePass = false;
         public static string NewPass = "";
@@ -375,9 +375,9 @@ namespace TALRANIA.Net.Wpf
                 Directory.CreateDirectory(policyDir);
 
             // One file per second under "log" in the working directory. A second message in the
-            // same second reopens that file and writes from its start.
+            // same second is added after the first.
             policyDir += DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".log";
-            using (FileStream fleOutput = new FileStream(policyDir, FileMode.OpenOrCreate))
+            using (FileStream fleOutput = new FileStream(policyDir, FileMode.Append))
             {
                 StreamWriter strWriter = new StreamWriter(fleOutput);
                 strWriter.WriteLine(exceptionMessage);
@@ -994,7 +994,7 @@ namespace TALRANIA.Net.Wpf
                     + curTime.Hour * 10 * 60 * 60
                     + curTime.Day * 24 * 10 * 60 * 60
                     + curTime.Month * 24 * 31 * 10 * 60 * 60
-                    + (curTime.Year - 2015) * 12 * 24 * 31 * 10 * 60 * 60;
+                    + (curTime.Year - 2015) * 12L * 24 * 31 * 10 * 60 * 60;
         }
 
 
@@ -1219,10 +1219,10 @@ namespace TALRANIA.Net.Wpf
                 StockBalance = (selectedOrder.BuySell == "S" ? Balance : "0"),
                 OverLimit = "0",
                 Short = "0",
-                ClientOfficeId = client.OfficeID,
-                SalesId = client.SalesPersonID,
-                DealerId = client.DealerID,
-                ControllerId = client.ControllerID,
+                ClientOfficeId = client != null ? client.OfficeID : "",
+                SalesId = client != null ? client.SalesPersonID : "",
+                DealerId = client != null ? client.DealerID : "",
+                ControllerId = client != null ? client.ControllerID : "",
                 DoneVolume = selectedOrder.DoneVolume.ToString(),
                 EntryTime = DateTime.Now.ToString("HH:mm:ss"),
                 EntryBy = DSetTALRANIA.LoginData.UserId,
@@ -1230,7 +1230,7 @@ namespace TALRANIA.Net.Wpf
                 SaveStatus = selectedOrder.OrderStatus == "B" ? "a" : "A",
                 UserId = DSetTALRANIA.LoginData.UserId,
                 NewClientId = selectedOrder.ClientID,
-                NewInvestorType = client.Nationality,
+                NewInvestorType = client != null ? client.Nationality : selectedOrder.InvestorType,
                 NewTradeLimit = TradeLimit,
                 NewOverLimit = "0",
                 Liquidity = GetLiquidity(selectedOrder.StockID),
@@ -1512,8 +1512,9 @@ namespace TALRANIA.Net.Wpf
                 // Getting the Web Response.
                 HttpWebResponse response = request.GetResponse() as HttpWebResponse;
                 // Returns TRUE if the Status code == 200
+                HttpStatusCode status = response.StatusCode;
                 response.Close();
-                return (response.StatusCode == HttpStatusCode.OK);
+                return (status == HttpStatusCode.OK);
             }
             catch
             {

@@ -66,17 +66,17 @@ namespace TALRANIA.Net.Wpf
         }
 
         /// <summary>
-        /// This always requests AALI whatever is selected, as does IncomeStatement.
+        /// This requests the given stock, AALI when none is given, as does IncomeStatement.
         /// </summary>
-        public void CompanyProfile()
+        public void CompanyProfile(string Stock = "AALI")
         {
-            string url = Intraday.Url + "/CompanyProfile?StockID=AALI&UserID=" + App.DSetTALRANIA.LoginData.UserId;
+            string url = Intraday.Url + "/CompanyProfile?StockID=" + Stock + "&UserID=" + App.DSetTALRANIA.LoginData.UserId;
             Navigate(url);
         }
 
-        public void IncomeStatement()
+        public void IncomeStatement(string Stock = "AALI")
         {
-            string url = Intraday.Url + "/IncomeStatement?StockID=AALI&UserID=" + App.DSetTALRANIA.LoginData.UserId;
+            string url = Intraday.Url + "/IncomeStatement?StockID=" + Stock + "&UserID=" + App.DSetTALRANIA.LoginData.UserId;
             Navigate(url);
         }
     }

@@ -120,7 +120,7 @@ namespace TALRANIA.Net.Wpf
 
         private void DSetTALRANIA_OnQuoteDataChanged(object sender, Data.QuoteDataEventArgs e)
         {
-            if (ListFav.Count == 0)
+            if (ListStock.Count == 0)
                 return;
 
             // One matching code is enough, because DisplayData rebuilds every row.

@@ -95,22 +95,31 @@ namespace TALRANIA.Net.Wpf
             /// </summary>
             private void Worker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
             {
-                // If DoWork threw, reading e.Result throws. The catch below then swallows it, so
-                // on any network or parse failure the callback is never called.
+                // If DoWork threw, reading e.Result throws. On any network or parse failure the
+                // callback is then called with default(T), null for the reply types.
+                T result = default(T);
                 try
                 {
                     if (isJsonResult)
-                        cbResult(JsonConvert.DeserializeObject<T>((string)e.Result));
+                        result = JsonConvert.DeserializeObject<T>((string)e.Result);
                     else
                     {
                         // In plain mode the callback fires only when T is string. For any other T
                         // it is never called.
-                        if (typeof(T) == typeof(string))
-                        {
-                            T result = (T)Convert.ChangeType(e.Result, typeof(T));
-                            cbResult(result);
-                        }
+                        if (typeof(T) != typeof(string))
+                            return;
+                        result = (T)Convert.ChangeType(e.Result, typeof(T));
                     }
+                }
+                catch (Exception ee)
+                {
+                    Console.WriteLine("[IntrD] RunWorker Completion Exception " + ee.Message);
+                    Console.WriteLine(ee.StackTrace);
+                }
+
+                try
+                {
+                    cbResult(result);
                 }
                 catch (Exception ee)
                 {

@@ -44,6 +44,7 @@ namespace TALRANIA.Net.Wpf
             // This is the number of 17-pixel rows that fit, matching RowHeight in the XAML. For
             // example, 350 pixels gives 20 rows.
             MaxRow = (int)(this.ActualHeight / 17);
+            dt.Rows.Clear();
             dt.Columns.Clear();
             dt.Columns.Add("Time", typeof(string));
             dt.Columns.Add("Stock", typeof(string));

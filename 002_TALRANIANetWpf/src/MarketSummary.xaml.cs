@@ -89,14 +89,13 @@ namespace TALRANIA.Net.Wpf {
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // Fifteen requests are started back to back without waiting; each result handler fills
-            // its own cells when its response comes back, in no fixed order.
+            // The requests are started back to back without waiting; each result handler fills
+            // its own cells when its response comes back, in no fixed order. The regular-board
+            // requests 04 to 06 add the pre-opening figures, so each is started by the handler of
+            // its pre-opening reply.
             RequestJson01();
             RequestJson02();
             RequestJson03();
-            RequestJson04();
-            RequestJson05();
-            RequestJson06();
             RequestJson07();
             RequestJson08();
             RequestJson09();
@@ -166,6 +165,7 @@ namespace TALRANIA.Net.Wpf {
                 this.PreOpVolTotalNRG.Text = (this.PreOpTN.Volume + this.PreOpNG.Volume).ToString("N0");
             }
 
+            RequestJson04();
         }
 
         #endregion
@@ -211,6 +211,7 @@ namespace TALRANIA.Net.Wpf {
                 this.PreOpVolTotalNRG.Text = (this.PreOpTN.Volume + this.PreOpNG.Volume).ToString("N0");
             }
 
+            RequestJson05();
         }
 
         #endregion
@@ -256,6 +257,7 @@ namespace TALRANIA.Net.Wpf {
                 this.PreOpVolTotalNRG.Text = (this.PreOpTN.Volume + this.PreOpNG.Volume).ToString("N0");
             }
 
+            RequestJson06();
         }
 
         #endregion
@@ -287,10 +289,9 @@ namespace TALRANIA.Net.Wpf {
         {
             if (data != null)
             {
-                // The regular-board figures include whatever pre-opening RG figures are held when
-                // this response arrives; if the PREOP response has not been handled yet, zeros
-                // from the initial DataItem are added instead. For example, 5,000 ORDI trades plus
-                // 120 pre-opening trades shows 5,120.
+                // The regular-board figures include the pre-opening RG figures, whose reply was
+                // handled before this request started; a failed one adds zeros. For example, 5,000
+                // ORDI trades plus 120 pre-opening trades shows 5,120.
                 this.OrdiRG.Frequency = data.data.Frequency + this.PreOpRG.Frequency;
                 this.OrdiRG.Value = data.data.Value + this.PreOpRG.Value;
                 this.OrdiRG.Volume = data.data.Volume + this.PreOpRG.Volume;
@@ -341,9 +342,7 @@ namespace TALRANIA.Net.Wpf {
         {
             if (data != null)
             {
-                // The same pre-opening carry-over applies to TN: the PreOpTN figures are read at
-                // the moment this callback runs, so the shown sum depends on which response was
-                // handled first.
+                // The same pre-opening carry-over applies to TN.
                 this.OrdiTN.Frequency = data.data.Frequency + this.PreOpTN.Frequency;
                 this.OrdiTN.Value = data.data.Value + this.PreOpTN.Value;
                 this.OrdiTN.Volume = data.data.Volume + this.PreOpTN.Volume;
@@ -388,8 +387,7 @@ namespace TALRANIA.Net.Wpf {
         {
             if (data != null)
             {
-                // The same pre-opening carry-over applies to NG, read from PreOpNG when this
-                // callback runs.
+                // The same pre-opening carry-over applies to NG.
                 this.OrdiNG.Frequency = data.data.Frequency + this.PreOpNG.Frequency;
                 this.OrdiNG.Value = data.data.Value + this.PreOpNG.Value;
                 this.OrdiNG.Volume = data.data.Volume + this.PreOpNG.Volume;

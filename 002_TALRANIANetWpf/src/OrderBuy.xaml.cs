@@ -662,10 +662,10 @@ namespace TALRANIA.Net.Wpf
                 }
             }
 
-            // This runs only when the order was not split by time, which is the only case where
-            // curqty still holds the whole quantity. It breaks the order into parts of at most
+            // This runs only in Max Qty mode, the only case where curqty still holds the whole
+            // quantity, whatever the split time. It breaks the order into parts of at most
             // App.MaxLotPerOrder lots, with the last part taking the rest; a smaller order is one part.
-            if (SplitTime == 1 && curqty > 0)
+            if (curqty > 0)
             {
                 // The division is rounded up to get the number of parts. With 2500 lots and a
                 // maximum of 1000, 2.5 becomes 3 parts: 1000, 1000 and 500.
@@ -890,7 +890,7 @@ namespace TALRANIA.Net.Wpf
                 NoApprove = (rowClient.NoApprove == "1" ? true : false);
                 txtLimit.Text = "0";
                 txtClientName.Text = rowClient.ClientName;
-                App.RequestTradeLimit(rowClient.ClientID, "AALI" , "RG");
+                App.RequestTradeLimit(rowClient.ClientID, txtStockID.Text.Length > 0 ? txtStockID.Text : "AALI", "RG");
             }
         }
 

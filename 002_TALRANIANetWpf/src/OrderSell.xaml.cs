@@ -577,10 +577,10 @@ namespace TALRANIA.Net.Wpf
             }
 
             // Only Max Qty mode leaves dblLots untouched, because the Normal and Random loops
-            // always run it down to 0. So this block runs only in that mode with a split count of
-            // 1. It cuts the order into pieces no larger than App.MaxLotPerOrder; a smaller order
-            // is one piece.
-            if (SplitCount == 1 && dblLots > 0)
+            // always run it down to 0. So this block runs only in that mode, whatever the split
+            // count. It cuts the order into pieces no larger than App.MaxLotPerOrder; a smaller
+            // order is one piece.
+            if (dblLots > 0)
             {
                 // The piece count is rounded up. For example, 250 lots with a maximum of 100 gives
                 // 2.5, so 3 pieces of 100, 100 and 50.

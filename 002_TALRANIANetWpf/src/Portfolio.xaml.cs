@@ -56,11 +56,7 @@ namespace TALRANIA.Net.Wpf
                 (S21DSet.Client_StockRow[])App.DSetTALRANIA.Client_Stock.Select(
                     "ClientID ='" + cboClientID.Text.Replace("'", "''") + "'");
 
-            // With no holdings, the method returns before touching the grid, totals or
-            // subscriptions, so they keep their current content.
-            if (S21DSetClient_Stock.Length == 0)
-                return;
-
+            // With no holdings the grid empties and the totals show zero.
             theGrid.ItemsSource = S21DSetClient_Stock;
 
             double mValue = 0;
@@ -123,9 +119,12 @@ namespace TALRANIA.Net.Wpf
                 // 5,000,000.
                 double portValue = S21CashRow.Buy + S21CashRow.Bid - S21CashRow.Sell - S21CashRow.Deposit - S21CashRow.AC;
                 double OverLimit = portValue - App.doubletryparse(S21CashRow.CreditLimit);
-                // Only a positive excess is written. Otherwise the label keeps its previous text.
+                // Only a positive excess is written. Otherwise the label is emptied, as are the
+                // top-up and force-sell labels when their ratio is not passed.
                 if (OverLimit > 0)
                     tbOverLimit.Text = OverLimit.ToString("N0");
+                else
+                    tbOverLimit.Text = "";
 
                 double marginRatio = App.doubletryparse(S21CashRow.MarginRatio);
                 // The current ratio is already a percentage, so the stored fraction is scaled by
@@ -139,6 +138,8 @@ namespace TALRANIA.Net.Wpf
                     else
                         tbTopUp.Text = tempVal.ToString("N0");
                 }
+                else
+                    tbTopUp.Text = "";
 
                 if (ratio > App.doubletryparse(S21CashRow.ForceSellRatio) * 100)
                 {
@@ -150,6 +151,8 @@ namespace TALRANIA.Net.Wpf
                     else
                         tbForceSell.Text = tempVal.ToString("N0");
                 }
+                else
+                    tbForceSell.Text = "";
             }
 
         }

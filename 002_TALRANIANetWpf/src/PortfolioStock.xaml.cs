@@ -91,8 +91,8 @@ namespace TALRANIA.Net.Wpf
                 // Market value minus stock value, e.g. 1,200,000 - 1,000,000 = 200,000.
                 m.Potential = (row.MarketVal - row.StockVal).ToString("N0");
                 // Measured against the close price, not the average price, e.g. a market price of
-                // 1,050 over a close of 1,000 gives "5.00".
-                m.PotentialPercent = (((row.MarketPrice - row.ClosePrice) / row.ClosePrice)*100).ToString("N2");
+                // 1,050 over a close of 1,000 gives "5.00"; no close price gives "0.00".
+                m.PotentialPercent = (row.ClosePrice != 0 ? ((row.MarketPrice - row.ClosePrice) / row.ClosePrice)*100 : 0).ToString("N2");
                 // Haircut and Liquidity are shown as stored, without formatting.
                 m.Haircut = row.HairCut;
                 m.Liquidity = row.Liquidity;

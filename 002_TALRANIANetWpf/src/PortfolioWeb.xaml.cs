@@ -184,10 +184,7 @@ namespace TALRANIA.Net.Wpf
             // Quotes in the client ID are doubled so the DataTable filter expression stays valid.
             S21DSet.Client_StockRow[] csrows = (S21DSet.Client_StockRow[])App.DSetTALRANIA.Client_Stock.Select("ClientID ='" + cboClientID.Text.Replace("'", "''") + "'");
 
-            // With no holdings the stock totals keep their previous values instead of being reset
-            // to zero.
-            if (csrows.Length == 0) return;
-
+            // With no holdings the stock list empties and the stock totals show zero.
             this.ClientStock.SetData(cboClientID.Text);
 
             double dMarketValue = 0, dLQValue = 0, dStockValue = 0, dUnrealize = 0;

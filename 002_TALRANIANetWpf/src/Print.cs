@@ -211,9 +211,11 @@ internal class Print
 					}
 				}
 				// Trades for one market order are merged into display lines by price. A line is
-				// written on the last trade or when the price changes. For example, two trades at
-				// 100 with lots 2 and 3 give one line: price 100, lot 5.
-				if ((j == (dr.Length-1)) || (MatchTrdPrice != dr[j].TradePrice))
+				// written on the last trade or when the price changes, and both on a last trade at
+				// a new price. For example, two trades at 100 with lots 2 and 3 give one line:
+				// price 100, lot 5.
+				int lines = (MatchTrdPrice != dr[j].TradePrice ? 1 : 0) + (j == (dr.Length-1) ? 1 : 0);
+				for (; lines > 0; lines--)
 				{
 					autoNo++;
 					DoWrite("<tr>", writer);

@@ -250,7 +250,7 @@ namespace TALRANIA.Net.Wpf
                 // No zero-quote guard is needed here because a ">=" condition on a positive price
                 // can't be met by zero.
                 trigger = "Q."+ cboStock.Text +".56>=" + App.doubletryparse(txtTakeProfitValue.Text).ToString() + "&&" + trigItem + ">0";
-                price = Convert.ToDouble(txtTakeProfitValue.Text).ToString();
+                price = App.doubletryparse(txtTakeProfitValue.Text).ToString();
                 if (cboTakeProfitRelease.Text.Trim().ToUpper() != "AT PRICE")
                     price = App.GetQuote(cboStock.Text, cboTakeProfitRelease.Text);
                 App.sendSmartOrder(trigger, cboClient.Text, takeProfitOrderID, cboStock.Text, trigItem, price, false, "TakeProfitBuy@" + takeProfitOrderID + "@" + newOrderID, "1");

@@ -91,9 +91,8 @@ namespace TALRANIA.Net.Wpf
 
             if (dtPicker.SelectedDate == null)
                 return;
-            // The date goes into the query as month/day/year with the current culture's date
-            // separator, so the service must accept that form.
-            url += "&Date=" + dtPicker.SelectedDate.Value.ToString("MM/dd/yyyy");
+            // The date goes into the query as month/day/year with slashes, whatever the culture.
+            url += "&Date=" + dtPicker.SelectedDate.Value.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 
             try
             {
@@ -110,11 +109,13 @@ namespace TALRANIA.Net.Wpf
 
         /// <summary>
         /// Only the first header in the list is shown; any further headers are ignored. A null or
-        /// empty list leaves every field and the grid showing the previous client's data.
+        /// empty list shows an empty header, so no field keeps the previous client's data.
         /// </summary>
         void Result(List<TCHeader> tmp)
         {
             List<TCHeader> items = new List<TCHeader>();
+            if (tmp == null || tmp.Count == 0)
+                tmp = new List<TCHeader> { new TCHeader { ADDRESS = "" } };
 
             if (tmp != null)
             {
@@ -131,8 +132,7 @@ namespace TALRANIA.Net.Wpf
 
                     // A single slash splits the address into two display lines; text after a
                     // second slash is dropped, e.g. "A/B/C" shows "A" and "B". Without a slash the
-                    // raw address is shown, line breaks included, and tbAddress2 keeps its old
-                    // text.
+                    // raw address is shown, line breaks included, and tbAddress2 is emptied.
                     string[] Address = items[0].ADDRESS.Split('/');
                     if (Address.Length > 1)
                     {
@@ -140,7 +140,10 @@ namespace TALRANIA.Net.Wpf
                         tbAddress2.Text = Address[1].Replace("\r\n", " ");
                     }
                     else
+                    {
                         tbAddress.Text = items[0].ADDRESS;
+                        tbAddress2.Text = "";
+                    }
                     tbPhoneMobile.Text = items[0].PHONE;
                     tbFax.Text = items[0].FAX;
                     tbEmail.Text = items[0].EMAIL;
@@ -230,7 +233,7 @@ namespace TALRANIA.Net.Wpf
 
             if (dtPicker.SelectedDate == null)
                 return null;
-            url += "&Date=" + dtPicker.SelectedDate.Value.ToString("MM/dd/yyyy");
+            url += "&Date=" + dtPicker.SelectedDate.Value.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 
             try
             {

@@ -58,9 +58,9 @@ namespace TALRANIA.Net.Wpf
                 foreach (var h in tmps)
                 {
                     var t = h.Split((char)2);
-                    // Records with more than two fields are bot rows. Shorter ones are command
-                    // replies such as "CreateBot" followed by "True".
-                    if (t.Length > 2)
+                    // Records with all 21 fields are bot rows. Shorter ones are command replies such
+                    // as "CreateBot" followed by "True", or incomplete rows, which are skipped.
+                    if (t.Length > 20)
                     {
                         int BotId = (int)App.doubletryparse(t[0]);
                         // The second field packs name and group with '@'. "A@B@C" gives group "C",

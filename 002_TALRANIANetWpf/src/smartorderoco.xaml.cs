@@ -195,8 +195,8 @@ namespace TALRANIA.Net.Wpf
             //send stoploss
             if (chkStopLoss.IsChecked == true)
             {
-                qty = Convert.ToDouble(txtLossQtyValue.Text).ToString();
-                price = Convert.ToDouble(txtLossValue.Text).ToString();
+                qty = App.doubletryparse(txtLossQtyValue.Text).ToString();
+                price = App.doubletryparse(txtLossValue.Text).ToString();
 
                 //kondisi >0 supaya stock yg stocknya kosong gk di trigger
                 condition = "Q." + cboStock.Text + ".56<=" + price + "&&Q." + cboStock.Text + ".56>0";

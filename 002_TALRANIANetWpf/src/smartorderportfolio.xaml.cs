@@ -185,8 +185,8 @@ namespace TALRANIA.Net.Wpf
 
             if (chkStopLoss.IsChecked.Value)
             {
-                Qty = Convert.ToDouble(txtLossQtyValue.Text).ToString();
-                Price = Convert.ToDouble(txtLossValue.Text).ToString();
+                Qty = App.doubletryparse(txtLossQtyValue.Text).ToString();
+                Price = App.doubletryparse(txtLossValue.Text).ToString();
                 // The stop-loss condition has a second clause requiring the quoted value to be
                 // above zero, so a zero reading cannot satisfy the "<=" test on its own.
                 Condition = "Q." + cboStock.Text + ".56<=" + Price + "&&Q." + cboStock.Text + ".56>0";
