@@ -69,9 +69,8 @@ namespace TALRANIA.Net.Wpf
             double TotalCollateralVal = 0;
             foreach (S21DSet.Client_StockRow row in App.DSetTALRANIA.Client_Stock)
             {
-                // Totals take every row of this client, without the NetBalance>0 filter the grid
-                // uses.
-                if (row.ClientID != LastID)
+                // Totals take the rows the grid shows: this client's, with a NetBalance above 0.
+                if (row.ClientID != LastID || row.NetBalance <= 0)
                     continue;
                 TotalMarketVal += row.MarketVal;
                 TotalStockVal += row.StockVal;
@@ -82,12 +81,13 @@ namespace TALRANIA.Net.Wpf
             tbTotalStockVal.Text = TotalStockVal.ToString("N0");
             tbTotalGainLoss.Text = TotalGainLoss.ToString("N0");
             tbTotalCollateralVal.Text = TotalCollateralVal.ToString("N0");
-            // At a total of exactly zero the brush is not touched, so it keeps its previous
-            // colour.
+            // At a total of exactly zero the text takes back its own colour.
             if (TotalGainLoss > 0)
                 tbTotalGainLoss.Foreground = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom("Green");
             else if (TotalGainLoss < 0)
                 tbTotalGainLoss.Foreground = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom("Red");
+            else
+                tbTotalGainLoss.ClearValue(System.Windows.Controls.TextBlock.ForegroundProperty);
 
         }
         private void CellClick(object sender, MouseButtonEventArgs e)

@@ -93,6 +93,8 @@ namespace TALRANIA.Net.Wpf
             App.DeinterestingStockIndex("IDX30");
             App.DeinterestingStockIndex("KOMPAS100");
             App.DSetTALRANIA.OnQuoteDataChanged-= DSetTALRANIA_OnQuoteDataChanged;
+            tmrTick.Stop();
+            tmrTick.Tick -= TmrTick_Tick;
         }
 
         private void UpdateCompositeDetail()

@@ -170,8 +170,9 @@ namespace TALRANIA.Net.Wpf
             double balance = App.doubletryparse(e.Balance);
             // Balance is shown in whole lots, e.g. 2,550 shares with lot size 100 gives 25. The
             // new limit adds back the lots already held by this order.
-            txtLimit.Text = Math.Floor(balance / lotSize).ToString("N0");
-            txtLimitNew.Text = (Math.Floor(balance / lotSize) + App.doubletryparse(txtQty.Text)).ToString("N0");
+            double lots = lotSize > 0 ? Math.Floor(balance / lotSize) : 0;
+            txtLimit.Text = lots.ToString("N0");
+            txtLimitNew.Text = (lots + App.doubletryparse(txtQty.Text)).ToString("N0");
         }
 
         private void DSetTALRANIA_OnTradeLimitLastData(object sender, TradeLimitDataEventArgs e)

@@ -176,14 +176,14 @@ namespace TALRANIA.Net.Wpf
                 CanvasRectangle(71, lastY + (i * lastX), dtBid[i].BidPrice);
 
                 // Price Of Buy
-                CanvasText(80, lastY + (i * lastX), dtBid[i].BidPrice, 0);
+                CanvasText(80, lastY + (i * lastX), dtBid[i].BidPrice, 0, true);
             }
 
             // Create Offer
             for (int i = 0; i < dtOffer.Count; i++)
             {
                 // Price Of Offer
-                CanvasText(130, lastY + (i * lastX), dtOffer[i].OffPrice, 45);
+                CanvasText(130, lastY + (i * lastX), dtOffer[i].OffPrice, 45, true);
 
                 // Rectangle Check
                 CanvasRectangle(184, lastY + (i * lastX), dtOffer[i].OffPrice);
@@ -245,7 +245,7 @@ namespace TALRANIA.Net.Wpf
         /// <summary>
         /// A non-zero width right-aligns the text in that box; the offer price column uses 45.
         /// </summary>
-        private void CanvasText(double x, double y, string text, double width = 0)
+        private void CanvasText(double x, double y, string text, double width = 0, bool isPrice = false)
         {
             var textBlock = new System.Windows.Controls.TextBlock();
             textBlock.Text = text;
@@ -258,9 +258,8 @@ namespace TALRANIA.Net.Wpf
             textBlock.FontSize = 10;
             textBlock.FontStyle = System.Windows.FontStyles.Normal;
             textBlock.FontWeight = System.Windows.FontWeights.Bold;
-            // The check compares text, so any cell whose text equals the close price turns yellow,
-            // including a frequency or a lot.
-            if (text == ClosePrice.ToString("N0"))
+            // A price cell whose text equals the close price turns yellow.
+            if (isPrice && text == ClosePrice.ToString("N0"))
                 textBlock.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#ffe445");
             else
                 textBlock.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#ffffff");

@@ -383,11 +383,11 @@ namespace TALRANIA.Net.Wpf
             SetCheckBoxColor(tr_bdrBasketOrder, this.BasketClick);
             if (this.BasketClick)
             {
-                tr_txtSendHour.Text = DateTime.Now.Hour.ToString();
-                tr_txtSendMin.Text= DateTime.Now.Minute.ToString();
-                // Adding 5 to the current second can give 60 or more, because no carry into the
-                // minute is done.
-                tr_txtSendSec.Text= (DateTime.Now.Second + 5).ToString();
+                // The sending time defaults to five seconds from now.
+                DateTime sendTime = DateTime.Now.AddSeconds(5);
+                tr_txtSendHour.Text = sendTime.Hour.ToString();
+                tr_txtSendMin.Text= sendTime.Minute.ToString();
+                tr_txtSendSec.Text= sendTime.Second.ToString();
                 return;
             }
             tr_txtSendHour.Text= "Hour";
@@ -726,6 +726,9 @@ namespace TALRANIA.Net.Wpf
                                 // For example, a 100-lot part at 33% sends floor(33) = 33 lots to
                                 // that account.
                                 double oQty = Math.Floor(SplitQty[i] * (rowAS[j].Percent/100)); 
+                                // A share that floors to no lot is not sent.
+                                if (oQty <= 0)
+                                    continue;
                                 App.ClientOrderId = App.ClientOrderId + m;
                                 m++;
                                 App.SendOrder(rowAS[j].ClientID.ToUpper()  , "B", txtStockID.Text, txtPrice.Text, oQty.ToString(), "0", "0", OrderExpire, "0");

@@ -342,11 +342,11 @@ namespace TALRANIA.Net.Wpf
 
             if (BasketClick)
             {
-                txtSendHour.Text = DateTime.Now.Hour.ToString();
-                txtSendMin.Text = DateTime.Now.Minute.ToString();
-                // The sending time defaults to the current time with 5 seconds added to the
-                // seconds field.
-                txtSendSec.Text = (DateTime.Now.Second + 5).ToString();
+                // The sending time defaults to five seconds from now.
+                DateTime sendTime = DateTime.Now.AddSeconds(5);
+                txtSendHour.Text = sendTime.Hour.ToString();
+                txtSendMin.Text = sendTime.Minute.ToString();
+                txtSendSec.Text = sendTime.Second.ToString();
             }
             else
             {
@@ -637,6 +637,9 @@ namespace TALRANIA.Net.Wpf
                                 // Each linked account gets its percent of the piece, floored. For
                                 // example, 10 lots at 33 percent gives 3.
                                 double splitpercent = Math.Floor(splitlotsize[i] * (Row[j].Percent / 100));
+                                // A share that floors to no lot is not sent.
+                                if (splitpercent <= 0)
+                                    continue;
                                 App.ClientOrderId += splitcount;
                                 splitcount++;
 

@@ -152,9 +152,11 @@ internal class Print
 		}
 		catch (Exception ea)
 		{
-			// Errors only go to the console. The file may be left partly written, and it is not
-			// opened.
+			// Errors only go to the console. The file may be left partly written; it is closed
+			// and not opened.
 			Console.WriteLine("Exception GenerateCode = " + ea);
+			if (fs != null)
+				fs.Close();
 			fs = null;
 		}
 	}
@@ -471,6 +473,8 @@ internal class Print
 		catch (Exception ea)
 		{
 			Console.WriteLine("Exception GenerateCode = " + ea);
+			if (fs != null)
+				fs.Close();
 			fs = null;
 		}
 	}
@@ -598,6 +602,8 @@ internal class Print
 		catch (Exception ea)
 		{
 			Console.WriteLine("Exception GenerateCode = " + ea);
+			if (fs != null)
+				fs.Close();
 			fs = null;
 		}
 	}

@@ -126,15 +126,14 @@ namespace TALRANIA.Net.Wpf
                 lastPrice = 0;
                 LastStockID = row.StockID;
                 ClearSmart();
-                // For a suspended stock, the method returns before lotSize is set and before the
-                // trade limit is requested.
+                lotSize = App.GetStockLotSize(row.StockID);
+                // For a suspended stock, the method returns before the trade limit is requested.
                 if (App.CekSuspendStock(row.SuspendBuy))
                 {
                     ShowMessage("Stock Already Suspend!!!");                    
                     return;
                 }
 
-                lotSize = App.GetStockLotSize(row.StockID);
                 App.RequestTradeLimit(cboClient.Text, row.StockID, "RG");
         }
 
@@ -143,7 +142,7 @@ namespace TALRANIA.Net.Wpf
             var tmpPrice = App.doubletryparse(txtPrice.Text);
             var tmpLot = App.doubletryparse(txtLot.Text);
             // For example, 2 lots with lotSize 100 at price 1,000 give 200,000. lotSize stays 0
-            // until a stock that isn't suspended is chosen.
+            // until a stock is chosen.
             var amount = tmpLot * lotSize * tmpPrice;
 
             txtAmount.Text = amount.ToString("N0");

@@ -73,6 +73,7 @@ namespace TALRANIA.Net.Wpf {
         /// buy/sell condition.
         /// </summary>
         private void InsertComboBox() {
+            cboBuySell.Items.Clear();
             cboBuySell.Items.Add("ALL");
             cboBuySell.Items.Add("B");
             cboBuySell.Items.Add("S");

@@ -234,8 +234,9 @@ namespace TALRANIA.Net.Wpf
             if (cboBoard.SelectedIndex > 0)
                 trade_book = cboBoard.Items[cboBoard.SelectedIndex].ToString();
             // Nothing is cleared or re-requested unless the stock or the board differs from the
-            // last request, so choosing the same pair again leaves the book as it is.
-            if (lastStockId != StockID || lastBoard != trade_book)
+            // last request, so choosing the same pair again leaves the book as it is. txtStockID
+            // holds the last code without its board suffix.
+            if (txtStockID.Text != StockID || lastBoard != trade_book)
             {
                 // Interest in the previous code is dropped before lastStockId is replaced;
                 // swapping these lines would release the new stock instead.

@@ -65,11 +65,13 @@ namespace TALRANIA.Net.Wpf
             double os_lot = 0, os_val = 0;
             double mt_lot = 0, mt_val = 0;
             double totalOrderLot = 0, totalOrderVal = 0;
+            int count = 0;
 
             foreach (var order in App.DSetTALRANIA.Order)
             {
                 if (order.BuySell == "8")
                     continue;
+                count++;
 
                 if (order.OrderStatus == "O" || order.OrderStatus == "E")
                 {
@@ -98,7 +100,7 @@ namespace TALRANIA.Net.Wpf
 
             }
 
-            tbCount.Text = App.DSetTALRANIA.Order.Count.ToString("N0");
+            tbCount.Text = count.ToString("N0");
             tbOpenLot.Text = os_lot.ToString("N0");
             tbOpenVal.Text = os_val.ToString("N0");
 
