@@ -22,8 +22,6 @@ namespace BackgroundLoader
 
             try { f.Dispose(); } catch { }
 
-            try { f = null; } catch { }
-
             Application.Exit();
         }
 

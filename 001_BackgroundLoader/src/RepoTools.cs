@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
-using System.Reflection;
 using System.Xml;
 
 namespace BackgroundLoader
@@ -119,9 +118,8 @@ namespace BackgroundLoader
             int ver_build = 0;
             for (int i = 0; i < files.Length; i++)
             {
-                var fn = Path.GetExtension(files[i]);
-                fn = fn.ToLower();
-                if (fn != ".exe" && fn != ".dll") continue;
+                var extension = Path.GetExtension(files[i]).ToLower();
+                if (extension != ".exe" && extension != ".dll") continue;
 
                 // Files that are not loadable .NET assemblies, or whose names are not valid XML
                 // names, are skipped silently.
@@ -132,9 +130,7 @@ namespace BackgroundLoader
                     entry.localState = FileSyncState.Unknown;
 
                     // Reading the name alone loads nothing and leaves the file on disk unlocked.
-                    Version ver = System.Reflection.AssemblyName.GetAssemblyName(files[i]).Version;
-                    entry.AssemblyVersion = new Version(ver.Major, ver.Minor, ver.Build, ver.Revision);
-                    ver = null;
+                    entry.AssemblyVersion = System.Reflection.AssemblyName.GetAssemblyName(files[i]).Version;
 
                     entry.AppendTo(root);
 
