@@ -1457,7 +1457,7 @@ namespace TALRANIA.SecureMultiSocket
                 {
                     // Reconnect attempts are spaced by nextSpan (20 seconds) per socket. lastMi
                     // starts at MinValue, so the first attempt happens immediately.
-                    if (((TimeSpan)(DateTime.Now - lastMi)).CompareTo(nextSpan) > 0)
+                    if ((DateTime.Now - lastMi).CompareTo(nextSpan) > 0)
                     {
                         lastMi = DateTime.Now;
                         _SocketMI.Connect();
@@ -1469,7 +1469,7 @@ namespace TALRANIA.SecureMultiSocket
                 _SocketRT.Process();
                 if (!_SocketRT.Connected && reconnectRtMi)
                 {
-                    if (((TimeSpan)(DateTime.Now - lastRt)).CompareTo(nextSpan) > 0)
+                    if ((DateTime.Now - lastRt).CompareTo(nextSpan) > 0)
                     {
                         lastRt = DateTime.Now;
                         _SocketRT.Connect();
