@@ -91,31 +91,31 @@ namespace TALRANIA.Net.Wpf {
         {
             // The requests are started back to back without waiting; each result handler fills
             // its own cells when its response comes back, in no fixed order. The regular-board
-            // requests 04 to 06 add the pre-opening figures, so each is started by the handler of
-            // its pre-opening reply.
-            RequestJson01();
-            RequestJson02();
-            RequestJson03();
-            RequestJson07();
-            RequestJson08();
-            RequestJson09();
-            RequestJson10();
+            // requests add the pre-opening figures, so each is started by the handler of its
+            // pre-opening reply.
+            RequestPreOpRG();
+            RequestPreOpTN();
+            RequestPreOpNG();
+            RequestWariRG();
+            RequestWariTN();
+            RequestWariNG();
+            RequestMutiRG();
 
             // The later market groups use the same pattern: one request per board, each with its
             // own result handler.
-            RequestJson11();
-            RequestJson12();
-            RequestJson13();
-            RequestJson14();
-            RequestJson15();
+            RequestMutiTN();
+            RequestMutiNG();
+            RequestAccRG();
+            RequestAccTN();
+            RequestAccNG();
         }
 
 
         #region PreOp RG 
         /// <summary>
-        /// Requests the pre-opening figures for the RG board; Result01 handles the reply.
+        /// Requests the pre-opening figures for the RG board; ResultPreOpRG handles the reply.
         /// </summary>
-        private void RequestJson01()
+        private void RequestPreOpRG()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=PREOP";
 
@@ -125,7 +125,7 @@ namespace TALRANIA.Net.Wpf {
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
                 // The GET request carries an empty JSON object as its body argument and asks for a
                 // JSON reply.
-                webState.StartRequestJson(url, Result01, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultPreOpRG, "GET", "{}", "application/json");
 
             }
             catch
@@ -136,7 +136,7 @@ namespace TALRANIA.Net.Wpf {
         /// <summary>
         /// A null reply changes nothing, neither the stored item nor any cell.
         /// </summary>
-        private void Result01(MarketSum data)
+        private void ResultPreOpRG(MarketSum data)
         {
             if (data != null)
             {
@@ -165,13 +165,13 @@ namespace TALRANIA.Net.Wpf {
                 this.PreOpVolTotalNRG.Text = (this.PreOpTN.Volume + this.PreOpNG.Volume).ToString("N0");
             }
 
-            RequestJson04();
+            RequestOrdiRG();
         }
 
         #endregion
 
         #region PreOp TN 
-        private void RequestJson02()
+        private void RequestPreOpTN()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=PREOP_TN";
 
@@ -179,7 +179,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result02, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultPreOpTN, "GET", "{}", "application/json");
 
             }
             catch
@@ -187,7 +187,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result02(MarketSum data)
+        private void ResultPreOpTN(MarketSum data)
         {
             if (data != null)
             {
@@ -211,13 +211,13 @@ namespace TALRANIA.Net.Wpf {
                 this.PreOpVolTotalNRG.Text = (this.PreOpTN.Volume + this.PreOpNG.Volume).ToString("N0");
             }
 
-            RequestJson05();
+            RequestOrdiTN();
         }
 
         #endregion
 
         #region PreOp NG 
-        private void RequestJson03()
+        private void RequestPreOpNG()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=PREOP_NG";
 
@@ -225,7 +225,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result03, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultPreOpNG, "GET", "{}", "application/json");
 
             }
             catch
@@ -233,7 +233,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result03(MarketSum data)
+        private void ResultPreOpNG(MarketSum data)
         {
             if (data != null)
             {
@@ -257,7 +257,7 @@ namespace TALRANIA.Net.Wpf {
                 this.PreOpVolTotalNRG.Text = (this.PreOpTN.Volume + this.PreOpNG.Volume).ToString("N0");
             }
 
-            RequestJson06();
+            RequestOrdiNG();
         }
 
         #endregion
@@ -265,10 +265,10 @@ namespace TALRANIA.Net.Wpf {
 
         #region Ordi RG 
         /// <summary>
-        /// Requests the regular-market RG figures; Result04 adds the pre-opening RG figures to
+        /// Requests the regular-market RG figures; ResultOrdiRG adds the pre-opening RG figures to
         /// them.
         /// </summary>
-        private void RequestJson04()
+        private void RequestOrdiRG()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=ORDI";
 
@@ -277,7 +277,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result04, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultOrdiRG, "GET", "{}", "application/json");
 
             }
             catch
@@ -285,7 +285,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result04(MarketSum data)
+        private void ResultOrdiRG(MarketSum data)
         {
             if (data != null)
             {
@@ -322,7 +322,7 @@ namespace TALRANIA.Net.Wpf {
         #endregion
 
         #region Ordi TN 
-        private void RequestJson05()
+        private void RequestOrdiTN()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=ORDI_TN";
 
@@ -330,7 +330,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result05, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultOrdiTN, "GET", "{}", "application/json");
 
             }
             catch
@@ -338,7 +338,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result05(MarketSum data)
+        private void ResultOrdiTN(MarketSum data)
         {
             if (data != null)
             {
@@ -367,7 +367,7 @@ namespace TALRANIA.Net.Wpf {
         #endregion
 
         #region Ordi NG 
-        private void RequestJson06()
+        private void RequestOrdiNG()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=ORDI_NG";
 
@@ -375,7 +375,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result06, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultOrdiNG, "GET", "{}", "application/json");
 
             }
             catch
@@ -383,7 +383,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result06(MarketSum data)
+        private void ResultOrdiNG(MarketSum data)
         {
             if (data != null)
             {
@@ -411,7 +411,7 @@ namespace TALRANIA.Net.Wpf {
         #endregion
 
         #region Wari RG 
-        private void RequestJson07()
+        private void RequestWariRG()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=WARI";
 
@@ -419,7 +419,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result07, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultWariRG, "GET", "{}", "application/json");
 
             }
             catch
@@ -427,7 +427,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result07(MarketSum data)
+        private void ResultWariRG(MarketSum data)
         {
             if (data != null)
             {
@@ -457,7 +457,7 @@ namespace TALRANIA.Net.Wpf {
         #endregion
 
         #region Wari TN 
-        private void RequestJson08()
+        private void RequestWariTN()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=WARI_TN";
 
@@ -465,7 +465,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result08, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultWariTN, "GET", "{}", "application/json");
 
             }
             catch
@@ -473,7 +473,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result08(MarketSum data)
+        private void ResultWariTN(MarketSum data)
         {
             if (data != null)
             {
@@ -501,7 +501,7 @@ namespace TALRANIA.Net.Wpf {
         #endregion
 
         #region Wari NG 
-        private void RequestJson09()
+        private void RequestWariNG()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=WARI_NG";
 
@@ -509,7 +509,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result09, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultWariNG, "GET", "{}", "application/json");
 
             }
             catch
@@ -517,7 +517,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result09(MarketSum data)
+        private void ResultWariNG(MarketSum data)
         {
             if (data != null)
             {
@@ -547,7 +547,7 @@ namespace TALRANIA.Net.Wpf {
 
 
         #region Muti RG 
-        private void RequestJson10()
+        private void RequestMutiRG()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=MUTI";
 
@@ -555,7 +555,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result10, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultMutiRG, "GET", "{}", "application/json");
 
             }
             catch
@@ -563,7 +563,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result10(MarketSum data)
+        private void ResultMutiRG(MarketSum data)
         {
             if (data != null)
             {
@@ -591,7 +591,7 @@ namespace TALRANIA.Net.Wpf {
         #endregion
 
         #region Muti TN 
-        private void RequestJson11()
+        private void RequestMutiTN()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=MUTI_TN";
 
@@ -599,7 +599,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result11, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultMutiTN, "GET", "{}", "application/json");
 
             }
             catch
@@ -607,7 +607,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result11(MarketSum data)
+        private void ResultMutiTN(MarketSum data)
         {
             if (data != null)
             {
@@ -635,7 +635,7 @@ namespace TALRANIA.Net.Wpf {
         #endregion
 
         #region Muti NG 
-        private void RequestJson12()
+        private void RequestMutiNG()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=MUTI_NG";
 
@@ -643,7 +643,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result12, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultMutiNG, "GET", "{}", "application/json");
 
             }
             catch
@@ -651,7 +651,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result12(MarketSum data)
+        private void ResultMutiNG(MarketSum data)
         {
             if (data != null)
             {
@@ -679,7 +679,7 @@ namespace TALRANIA.Net.Wpf {
         #endregion
 
         #region Acc RG 
-        private void RequestJson13()
+        private void RequestAccRG()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=ACCEL";
 
@@ -687,7 +687,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result13, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultAccRG, "GET", "{}", "application/json");
 
             }
             catch
@@ -695,7 +695,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result13(MarketSum data)
+        private void ResultAccRG(MarketSum data)
         {
             if (data != null)
             {
@@ -726,7 +726,7 @@ namespace TALRANIA.Net.Wpf {
         #endregion
 
         #region Acc TN 
-        private void RequestJson14()
+        private void RequestAccTN()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=ACCEL_TN";
 
@@ -734,7 +734,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result14, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultAccTN, "GET", "{}", "application/json");
 
             }
             catch
@@ -742,7 +742,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result14(MarketSum data)
+        private void ResultAccTN(MarketSum data)
         {
             if (data != null)
             {
@@ -770,7 +770,7 @@ namespace TALRANIA.Net.Wpf {
         #endregion
 
         #region Acc NG 
-        private void RequestJson15()
+        private void RequestAccNG()
         {
             string url = Intraday.Url + "/WebConsole/Intraday/IndexQuote2?index=ACCEL_NG";
 
@@ -778,7 +778,7 @@ namespace TALRANIA.Net.Wpf {
             {
 
                 Intraday.HttpWebRequestState<MarketSum> webState = new Intraday.HttpWebRequestState<MarketSum>();
-                webState.StartRequestJson(url, Result15, "GET", "{}", "application/json");
+                webState.StartRequestJson(url, ResultAccNG, "GET", "{}", "application/json");
 
             }
             catch
@@ -786,7 +786,7 @@ namespace TALRANIA.Net.Wpf {
             }
         }
 
-        private void Result15(MarketSum data)
+        private void ResultAccNG(MarketSum data)
         {
             if (data != null)
             {
