@@ -492,7 +492,7 @@ namespace TALRANIA.SecureMultiSocket
             for (int i = 0; i < allConnections.Length; i++)
             {
 
-                SecureSocket theSocket = (SecureSocket)allConnections[i];
+                SecureSocket theSocket = allConnections[i];
                 if (theSocket == null)
                     continue;
 
