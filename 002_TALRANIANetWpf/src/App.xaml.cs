@@ -241,7 +241,7 @@ namespace TALRANIA.Net.Wpf
                 newInd.Name = Name;
                 // Goes through int, so the fraction is cut: "1234.7" is stored as 1234, and
                 // unparseable text is stored as 0.
-                newInd.ClosePrice = (float)(int)DSetTALRANIA.doubletryparse(ClosePrice);
+                newInd.ClosePrice = (int)DSetTALRANIA.doubletryparse(ClosePrice);
                 newInd.Type = Type;
                 newInd.ArrivalSequence = 0;
                 try

@@ -408,7 +408,7 @@ namespace TALRANIA.Net.Wpf
                     using (System.IO.Stream strm = response.GetResponseStream())
                     {
                         System.IO.StreamReader SReader = new System.IO.StreamReader(strm);
-                        string prices = (string)SReader.ReadToEnd();
+                        string prices = SReader.ReadToEnd();
                         // The server's empty-object reply is matched exactly, spacing and line
                         // break included. Any other spacing reaches the deserializer.
                         if (!string.IsNullOrEmpty(prices) && prices != "{  }\r\n")
@@ -469,7 +469,7 @@ namespace TALRANIA.Net.Wpf
                     using (System.IO.Stream strm = response.GetResponseStream())
                     {
                         System.IO.StreamReader SReader = new System.IO.StreamReader(strm);
-                        string p = (string)SReader.ReadToEnd();
+                        string p = SReader.ReadToEnd();
                         if (!string.IsNullOrEmpty(p) && p != "{  }\r\n")
                         {
                             p = p.Replace("\r\n", "");

@@ -130,7 +130,7 @@ namespace TALRANIA.Net.Wpf
             cboSide.SelectedIndex = 0;
 
             // Only orders with OrderStatus 'O' are listed, as a snapshot taken at load.
-            cboOrder.ItemsSource = ((DataTable)App.DSetTALRANIA.Order).Select("OrderStatus = 'O'");
+            cboOrder.ItemsSource = App.DSetTALRANIA.Order.Select("OrderStatus = 'O'");
             cboOrder.DisplayMemberPath = "MarketOrderID";
         }
 

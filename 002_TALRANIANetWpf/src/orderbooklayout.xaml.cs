@@ -425,9 +425,9 @@ namespace TALRANIA.Net.Wpf
         private void AddStackPanelTextBlock(string text, string Clr = "None")
         {
             TextBlock tb = new TextBlock() { Text = text };
-            tb.Foreground = (SolidColorBrush)Brushes.White;
+            tb.Foreground = Brushes.White;
             Border bd = new Border();
-            bd.BorderBrush = (SolidColorBrush)new SolidColorBrush((System.Windows.Media.Color)ColorConverter.ConvertFromString("#ffe545"));
+            bd.BorderBrush = new SolidColorBrush((System.Windows.Media.Color)ColorConverter.ConvertFromString("#ffe545"));
             bd.BorderThickness = new Thickness(.5);
             bd.CornerRadius = new CornerRadius(5);
             if (Clr != "None")
