@@ -518,7 +518,6 @@ namespace TALRANIA.SecureMultiSocket
         //---------------------------------------------------------------------
         private void ss_OnNewPacket(object sender, AppDataEventArgs e)
         {
-            int packet_ctr = (e.Header[0]) + (e.Header[1] << 8);
             int channel = (e.Header[2]) + (e.Header[3] << 8);
             ReceiveEventArgs ea = new ReceiveEventArgs(e.Data);
             switch (channel)
