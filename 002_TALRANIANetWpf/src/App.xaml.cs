@@ -1182,9 +1182,6 @@ namespace TALRANIA.Net.Wpf
                 ComplianceID = client.ComplianceID;
             }
 
-            double OldPrice = selectedOrder.OrderPrice;
-
-
             #region Prepared Request
             RTOrderSaveDataRequest rtOrderData = new RTOrderSaveDataRequest()
             {

@@ -196,7 +196,7 @@ namespace TALRANIA.Net.Wpf
             // Values are compared after parsing, so "1,000" and "1000" count as the same value.
             if (orderPrice == orderPriceNew && orderQty == orderQtyNew)
             {
-                var obj = MessageBox.Show("No changes in order price or quantity");
+                MessageBox.Show("No changes in order price or quantity");
                 return;
             }
 

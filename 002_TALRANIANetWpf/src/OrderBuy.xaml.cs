@@ -572,10 +572,6 @@ namespace TALRANIA.Net.Wpf
                 }
             }
 
-            double Limit = App.doubletryparse(txtLimit.Text);
-            double Amount = App.doubletryparse(txtAmount.Text);
-            double Share = App.doubletryparse(txtShare.Text);
-            double Qty = App.doubletryparse(txtQty.Text);
             int SplitTime = (int)App.doubletryparse((tr_txtSplitTime.Text));
 
             // SplitQty has one slot per split time. The split-time box resets itself to "1" when

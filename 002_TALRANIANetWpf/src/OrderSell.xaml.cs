@@ -484,11 +484,6 @@ namespace TALRANIA.Net.Wpf
                 }
             }
 
-            double dblAmount = App.doubletryparse(txtAmount.Text);
-            double dblBalance = App.doubletryparse(txtBalance.Text);
-
-            double dblQty = App.doubletryparse(txtQty.Text);
-
             // The split-time box resets values of 0 or below to 1 as they are typed.
             int SplitCount = (int)App.doubletryparse(txtSplitTime.Text);
             double[] splitlotsize = new double[SplitCount];
