@@ -96,13 +96,13 @@ namespace TALRANIA.Net.Wpf {
             RequestPreOpRG();
             RequestPreOpTN();
             RequestPreOpNG();
+
+            // The later market groups use the same pattern: one request per board, each with its
+            // own result handler.
             RequestWariRG();
             RequestWariTN();
             RequestWariNG();
             RequestMutiRG();
-
-            // The later market groups use the same pattern: one request per board, each with its
-            // own result handler.
             RequestMutiTN();
             RequestMutiNG();
             RequestAccRG();
